@@ -1,0 +1,99 @@
+using Valsabex.Common.VB;
+
+namespace Valsabex.Common
+{
+   public class Currency
+   {
+      public static string ToString(decimal pNumber)
+      {
+         long num1 = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) / 100L;
+         long num2 = System.Convert.ToInt64(decimal.Remainder(decimal.Multiply(pNumber, 100m), 100m));
+         return Strings.Trim(ConvNbr2Words(num1) + GetEnd(":złotych:złoty:złote:złotych:", (int)num1) + ConvNbr2Words(num2) + GetEnd(":groszy:grosz:grosze:groszy:", (int)num2));
+      }
+
+      public static double VATDel(Double pValue, int pVat)
+      {
+         return System.Math.Round(pValue / (1.0 + (double)pVat / 100.0), 2);
+      }
+
+
+      private static string ConvNbr2Words(long number)
+      {
+         if (number != 0L)
+         {
+            int Nbr1 = (int)(number / 1000000L);
+            string str1 = Get1To999(Nbr1) + GetEnd("::milion:miliony:milionów:", Nbr1);
+            int Nbr2 = (int)(number / 1000L % 1000L);
+            string str2 = str1 + Get1To999(Nbr2) + GetEnd("::tysiąc:tysiące:tysięcy:", Nbr2);
+            int Nbr3 = (int)(number % 1000L);
+            return str2 + Get1To999(Nbr3);
+         }
+
+         return "zero ";
+      }
+
+      private static string Get1To999(int Nbr)
+      {
+         if (Nbr == 0)
+            return "";
+         string Source = GetElement(":sto:dwieście:trzysta:czterysta:pięćset:sześćset:siedemset:osiemset:dziewięćset:", Nbr / 100);
+         return Nbr % 100 >= 11 & Nbr % 100 <= 19 ? Source + GetElement(":jedenaście:dwanaście:trzynaście:czternaście:piętnaście:szesnaście:siedemnaście:osiemnaście:dziewiętnaście:", Nbr % 100 - 10) : Source + GetElement(":dziesięć:dwadzieścia:trzydzieści:czterdzieści:pięćdziesiąt:sześćdziesiąt:siedemdziesiąt:osiemdziesiąt:dziewięćdziesiąt:", Nbr % 100 / 10) + GetElement(":jeden:dwa:trzy:cztery:pięć:sześć:siedem:osiem:dziewięć:", Nbr % 10);
+      }
+
+      private static string GetElement(string Source, int No)
+      {
+         string str = "";
+         if (No > 0 & No <= 9)
+         {
+            int Start = 0;
+
+            for (int i = 1; i <= No; i++)
+               Start = Strings.InStr(Start + 1, Source, ":");
+
+            str = Strings.Mid(Source, Start + 1, Strings.InStr(Start + 1, Source, ":", CompareMethod.Text) - (Start + 1));
+            if (Operators.CompareString(str, "", true) != 0)
+               str += " ";
+         }
+
+         return str;
+      }
+
+      private static string GetEnd(string Source, int number)
+      {
+         switch (number)
+         {
+            case 0:
+               return GetElement(Source, 1);
+            case 1:
+               return GetElement(Source, 2);
+            case 2:
+            case 3:
+            case 4:
+               return GetElement(Source, 3);
+            case 11:
+            case 12:
+            case 13:
+            case 14:
+            case 15:
+            case 16:
+            case 17:
+            case 18:
+            case 19:
+               return GetElement(Source, 4);
+            default:
+               int num = number % 100;
+               if (num < 11 || num > 19)
+               {
+                  switch (number % 10)
+                  {
+                     case 2:
+                     case 3:
+                     case 4:
+                        return GetElement(Source, 3);
+                  }
+               }
+               return GetElement(Source, 4);
+         }
+      }
+   }
+}
