@@ -1,4 +1,6 @@
-using Valsabex.Common.VB;
+using System;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
 
 namespace Valsabex.Common
 {

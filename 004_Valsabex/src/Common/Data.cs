@@ -17,7 +17,6 @@ namespace Valsabex.Common {
     using System.Data.SqlClient;
     using System.Data.Common;
     using Valsabex.Sql;
-    using Valsabex.Utils.Messages.Messages;
 	using Valsabex.Utils.Data.Extensions;
 
     public static class Data {

@@ -36,7 +36,7 @@ namespace Valsabex.Common
 
         public string Errors { get; set; }
 
-        public LogClientInterface.IMessage Log { get; set; }
+        public IMessage Log { get; set; }
 
         public bool LogData { get; set; }
 

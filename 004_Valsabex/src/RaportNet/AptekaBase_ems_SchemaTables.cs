@@ -1,4 +1,6 @@
+using System;
 using Valsabex.Common;
+using Valsabex.Utils.Data.Extensions;
 using System.Data;
 
 namespace RaportNet
