@@ -24,13 +24,6 @@ namespace Valsabex.Fmd
                 Assembly assembly = Assembly.GetExecutingAssembly();
                 AssemblyName assemblyName = assembly.GetName();
 
-                // Throws when there is no entry assembly or it lacks a title attribute, even
-                // though the title is never used in the result.
-                object[] attributes = System.Reflection.Assembly.GetEntryAssembly()
-                .GetCustomAttributes(typeof(System.Reflection.AssemblyTitleAttribute), false);
-                System.Reflection.AssemblyTitleAttribute titleAttribute =
-                 (System.Reflection.AssemblyTitleAttribute)attributes[0];
-
                 // Version comes from this library's assembly, not the host application.
                 return assemblyName.Version.ToString();
             }

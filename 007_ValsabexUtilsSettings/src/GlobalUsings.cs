@@ -1,0 +1,2 @@
+// Krátký název "gm" pro GenericMethods, jako v knihovně Valsabex (Definition.cs jej používá).
+global using gm = Valsabex.Common.GenericMethods;
