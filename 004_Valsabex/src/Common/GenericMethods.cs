@@ -121,7 +121,7 @@ namespace Valsabex.Common
                 return (T)(object)cGuidNull(pValue);
             if (myType.IsEnum)
                 return (T)Enum.Parse(myType, pValue.ToString(), true);
-            return (T)Convert.ChangeType(pValue, myType, CultureInfo.InvariantCulture);
+            return (T)Convert.ChangeType(pValue, myType, CultureInfo.CurrentCulture);
         }
 
         /// <summary>
