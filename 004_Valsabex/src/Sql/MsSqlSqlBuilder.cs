@@ -146,7 +146,7 @@ namespace Valsabex.Sql
 
     /// <summary>
     /// With pWithoutReadOnly set, read-only columns are skipped; GetSqlUpdate uses this to leave
-    /// them out of SET. Pairs are joined with ",\r\n".
+    /// them out of SET. Pairs are joined with ",\r\n"; a DBNull value is set with "= NULL".
     /// </summary>
     public string GetSqlColumnValuePairList(DataRow pRow, bool pWithoutReadOnly)
     {
@@ -157,7 +157,7 @@ namespace Valsabex.Sql
         {
           if (result.Length > 0)
             result.Append(",\r\n");
-          result.Append(GetSqlColumnValuePair(pRow, column.ColumnName));
+          result.Append(QuotedName(column.ColumnName) + " = " + GetSqlValue(pRow, column.ColumnName));
         }
       }
       return result.ToString();
@@ -391,7 +391,8 @@ namespace Valsabex.Sql
     {
       var result = pSql;
       var paramValuesId = new Dictionary<string, Guid>();
-      foreach (DataColumn column in pRow.Table.Columns)
+      // Longer names go first, so "@IdX" is marked before "@Id" could match its beginning.
+      foreach (DataColumn column in pRow.Table.Columns.Cast<DataColumn>().OrderByDescending(x => x.ColumnName.Length))
       {
         paramValuesId.Add(column.ColumnName, Guid.NewGuid());
         result = result.Replace(BscSqlParameter.GetParamName(column.ColumnName), "{@" + paramValuesId[column.ColumnName] + "@}");

@@ -293,11 +293,12 @@ namespace Valsabex.Sql
 		}
 
 		/// <summary>
-		/// Matching ignores case, so "where x=1" is also cut to "x=1".
+		/// Matching ignores case, so "where x=1" is also cut to "x=1"; a longer word such as
+		/// "WhereFrom" is left whole.
 		/// </summary>
 		private string CutWhere(string pCondition)
 		{
-			if (pCondition.StartsWith("WHERE", StringComparison.CurrentCultureIgnoreCase))
+			if (pCondition.StartsWith("WHERE", StringComparison.CurrentCultureIgnoreCase) && (pCondition.Length == 5 || !char.IsLetterOrDigit(pCondition[5]) && pCondition[5] != '_'))
 			{
 				return pCondition.Substring(5).Trim();
 			}
