@@ -138,6 +138,10 @@ namespace Valsabex.Service
 
 	public class RequestSystemInfo<TDataSet> : RequestSystemInfo where TDataSet : DataSet, new()
 	{
+		public RequestSystemInfo() : base(new TDataSet())
+		{
+		}
+
 		public new TDataSet Ds => (TDataSet)base.Ds;
 	}
 }

@@ -123,6 +123,10 @@ namespace Valsabex.Service
 
 	public class ResponseSystemInfo<TDataSet> : ResponseSystemInfo where TDataSet : DataSet, new()
 	{
+		public ResponseSystemInfo() : base(new TDataSet())
+		{
+		}
+
 		public new TDataSet Ds => (TDataSet)base.Ds;
 	}
 }

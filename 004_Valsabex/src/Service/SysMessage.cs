@@ -50,6 +50,7 @@ namespace Valsabex.Service
        public void Delete(MsgType pType)
        {
           Common.Data.DeleteRows(m_dt, string.Format("Type='{0}'", TypeToString(pType)));
+          m_dt.AcceptChanges();
        }
 
        public List<string> GetUserDescriptionList()
