@@ -304,8 +304,8 @@ namespace RaportNet
             dt.ColumnAdd("OrderDate", typeof(DateTime), true);
             dt.ColumnAdd("LastChangeDate", typeof(DateTime), true);
             dt.ColumnAdd("SupplierName", typeof(string), true, 80);
-            // IsLacks is non-nullable with a default, so a row added without it still passes the
-            // null check.
+            // IsLacks takes the default false (the third argument) for a row added without it; the
+            // column stays nullable.
             dt.ColumnAddWithDefault("IsLacks", typeof(bool), false, true);
 
             dt.PrimaryKeySet("ExtKey");
@@ -591,8 +591,8 @@ namespace RaportNet
                         {"IsFiscalize", typeof(bool)}
                     }
             };
-            // The fifth argument is the default value, so new rows get an empty string instead of
-            // DBNull.
+            // The fifth argument is the column expression; an empty one leaves a plain column, so
+            // new rows get DBNull.
             dtRet.ColumnAdd("ExtKeyTransaction", typeof(string), true, 24, "");
             dtRet.ColumnAdd("ExtKeyC", typeof(string), true, 30, "");
             dtRet.ColumnAdd("Receiver", typeof(string), true);
@@ -641,7 +641,7 @@ namespace RaportNet
             dtRet.ColumnAdd("ExtKeyTransaction", typeof(string), true, 24, "");
             dtRet.ColumnAdd("ExtKeyC", typeof(string), true, 30, "");
             dtRet.ColumnAdd("Receiver", typeof(string), true);
-            // EmployeeId defaults to an empty string and is limited to 16 characters.
+            // EmployeeId is limited to 16 characters.
             dtRet.ColumnAdd("EmployeeId", typeof(string), true, 16, "");
             dtRet.Columns.Add("VatRate", typeof(decimal));
             // ZsmoplBuyerType is limited to 5 characters, the same as Supplier.ZsmoplType.
