@@ -34,7 +34,8 @@ namespace Valsabex.Utils.Data.Extensions
     /// <returns> Dodana kolumna. </returns>
     public static DataColumn ColumnAdd(this DataTable table, string columnName, Type type, bool allowNull = true, int maxLength = -1, string expression = "")
     {
-      // A null type gives a string column; a name already present throws DuplicateNameException.
+      // A null type throws ArgumentNullException (no string default is applied); a name already
+      // present throws DuplicateNameException.
       var column = table.Columns.Add(columnName, type);
       // Negative values, including the default -1, mean no length limit.
       column.MaxLength = maxLength;
@@ -227,13 +228,13 @@ namespace Valsabex.Utils.Data.Extensions
     public static void ColumnsRemoveVirtual(this DataTable table)
     {
       // Zbieramy kolumny virtualne do zniszczenia.
-      foreach (var column in table.Columns.Cast<DataColumn>().Where(x => x.IsVirtual()).ToList())
-      {
-        // Cleared and removed one by one, so a remaining virtual column referring to a later one
-        // may still block removal.
+      var toDelete = table.Columns.Cast<DataColumn>().Where(x => x.IsVirtual()).ToList();
+      // All expressions are cleared before any removal, so virtual columns referring to each other
+      // do not block it.
+      foreach (var column in toDelete)
         column.Expression = default; // Kolumny wyliczeniowe trzeba usunąć przed właściwymi.
+      foreach (var column in toDelete)
         table.Columns.Remove(column);
-      }
     }
     #endregion Columns
     #region Rows
@@ -630,9 +631,8 @@ namespace Valsabex.Utils.Data.Extensions
       {
         foreach (Transformation trans in transformations)
         {
-          // Compared with == on object, which is reference equality: boxed values such as numbers
-          // never match even when equal, so only identical references are replaced.
-          if (row[trans.ColumnName] == trans.FromValue)
+          // Compared by value, so boxed numbers and equal strings match.
+          if (Equals(row[trans.ColumnName], trans.FromValue))
             row[trans.ColumnName] = trans.ToValue;
         }
       }
@@ -672,11 +672,10 @@ namespace Valsabex.Utils.Data.Extensions
           // Always true here, as GetFields returned only public fields.
           if (prop.IsPublic)
           {
-            // The check is on the declaring type, the type of T, not the field type, so fields are
-            // added only when T itself is a value type.
-            if (prop.DeclaringType.IsPrimitive || prop.DeclaringType.IsValueType || prop.DeclaringType == typeof(string))
-              if (Nullable.GetUnderlyingType(prop.DeclaringType) != null)
-                dt.Columns.Add(prop.Name, prop.FieldType).AllowDBNull = true;
+            // The same rule as for properties, on the field type.
+            if (prop.FieldType.IsPrimitive || prop.FieldType.IsValueType || prop.FieldType == typeof(string))
+              if (Nullable.GetUnderlyingType(prop.FieldType) != null)
+                dt.Columns.Add(prop.Name, Nullable.GetUnderlyingType(prop.FieldType)).AllowDBNull = true;
               else
                 dt.Columns.Add(prop.Name, prop.FieldType);
           }
@@ -703,8 +702,8 @@ namespace Valsabex.Utils.Data.Extensions
           {
             if (field.IsPublic)
             {
-              // Mirrors the column loop, which also tests the declaring type.
-              if (field.DeclaringType.IsPrimitive || field.DeclaringType.IsValueType || field.DeclaringType == typeof(string))
+              // Mirrors the column loop, which also tests the field type.
+              if (field.FieldType.IsPrimitive || field.FieldType.IsValueType || field.FieldType == typeof(string))
                 if (field.GetValue(item) != null) row[field.Name] = field.GetValue(item);
                 else row[field.Name] = DBNull.Value;
             }
