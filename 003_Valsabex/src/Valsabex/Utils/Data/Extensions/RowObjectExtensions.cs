@@ -24,7 +24,7 @@ namespace Valsabex.Utils.Data.Extensions
         public static T GetOrginalValue<T>(this IRowObject row, string columnName)
         {
             object value = row.Row[columnName, DataRowVersion.Original];
-            if (value == null)
+            if (value == null || value == DBNull.Value)
                 return default(T);
             return (T)value;
         }
