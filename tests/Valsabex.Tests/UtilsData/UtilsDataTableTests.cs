@@ -257,10 +257,10 @@ namespace Valsabex.Tests.UtilsData
         }
 
         [Fact]
-        public void CheckDataExceedsMaxLength_FindsLongTexts()
+        public void CheckDataExceedsMaxLength_FindsTextsLongerThanTheMaximum()
         {
             Assert.True(People().CheckDataExceedsMaxLength("Name", 2));
-            Assert.False(People().CheckDataExceedsMaxLength("Name", 4));
+            Assert.False(People().CheckDataExceedsMaxLength("Name", 3));
         }
 
         [Fact]

@@ -521,7 +521,7 @@ namespace Valsabex.Utils.Data.Extensions
     ///   Wektor (<see cref="bool">zmienną typu bool</see> ), który informuje nas o tym, czy zmienna elementu danych przekracza
     ///   wszystkie maksymalne dane dotyczące skompresowanego ciągu znaków.
     /// </returns>
-    public static bool CheckDataExceedsMaxLength(this DataTable table, string stringColumnName, int maxDataLength) => table.Select("LEN(" + stringColumnName + ") >= " + maxDataLength.ToString()).Length != 0;
+    public static bool CheckDataExceedsMaxLength(this DataTable table, string stringColumnName, int maxDataLength) => table.Select("LEN(" + stringColumnName + ") > " + maxDataLength.ToString()).Length != 0;
 
     /// <summary> Modyfikuje bieżącą tabelę, dodając do niej wiersze z tabeli źródłowej.  </summary>
     /// <param name="table">     Tabela do zasilania. </param>
