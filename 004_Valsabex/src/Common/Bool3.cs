@@ -20,7 +20,7 @@ namespace Valsabex.Common
 
       public override bool Equals(object other)
       {
-         return this == other as Bool3;
+         return other is Bool3 myOther && this == myOther;
       }
 
       public override int GetHashCode()

@@ -76,8 +76,8 @@ namespace Valsabex.Common
             // A null argument throws here. No match gives an empty string, not null.
             if (m_RegEx.IsMatch(pNameWithAddress))
             {
-                // Only square brackets are stripped from the address.
-                return m_RegEx.Match(pNameWithAddress).Groups["mail"].Value.Replace("[", "").Replace("]", "");
+                // The brackets around the address are stripped.
+                return m_RegEx.Match(pNameWithAddress).Groups["mail"].Value.Replace("[", "").Replace("]", "").Replace("<", "").Replace(">", "");
             }
 
             return "";
@@ -118,18 +118,18 @@ namespace Valsabex.Common
 
         /// <summary>
         /// Accepts "Name &lt;address&gt;", "Name [address]" with a space before the bracket, or a
-        /// bare address.
+        /// bare address. Anything else gives null.
         /// </summary>
         public static MailAddressExt Parse(string mailAddress, MailAddressExt.FieldType pFieldType)
         {
             Regex regex = new Regex("^(?<DisplayName>.*) [[<](?<mail>.*@.*\\..*)[]>]$|^(?<mail>.*@.*\\..*)$");
             Match m = regex.Match(mailAddress.Trim());
 
-            if (m == null)
+            if (!m.Success)
             {
                 return null;
             }
-            else if (m.Groups["DisplayName"] == null)
+            else if (!m.Groups["DisplayName"].Success)
             {
                 return new MailAddressExt(m.Groups["mail"].Value, null, pFieldType);
             }

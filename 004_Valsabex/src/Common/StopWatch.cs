@@ -36,6 +36,7 @@ namespace Valsabex.Common
         public void Reset()
         {
             m_StopList.Clear();
+            TimeList.Clear();
             SummaryTimeSpan = new TimeSpan();
             if (m_AutoStart)
                 SetStart();

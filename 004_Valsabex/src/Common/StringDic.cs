@@ -92,7 +92,7 @@ namespace Valsabex.Common
             this[pKey] = pValue;
         }
 
-        public string ToString()
+        public override string ToString()
         {
             List<string> itmList = new List<string>();
             foreach (string key in Keys)
