@@ -30,6 +30,7 @@ namespace Valsabex.Common
                 myAttribute.Value = FormatDecimal(myAttribute.Value);
 
             myDoc.Root?.WriteTo(pWriter);
+            pWriter.Flush();
         }
 
         private static string FormatDecimal(string pValue)
