@@ -45,7 +45,7 @@ namespace Valsabex.Common
           Image pImage)
       {
          Procedure = pProcedure;
-         m_Key = new Guid();
+         m_Key = Guid.NewGuid();
          Caption = pCaption;
          ToolTip = pToolTip;
          Image = pImage;
@@ -62,7 +62,7 @@ namespace Valsabex.Common
           Keys modifier = Keys.Control)
       {
          Procedure = pProcedure;
-         m_Key = new Guid();
+         m_Key = Guid.NewGuid();
          Caption = pCaption;
          ToolTip = pToolTip;
          Image = pImage;

@@ -112,9 +112,7 @@ namespace Valsabex.Common.Extensions
             }
             else if (table.PrimaryKey.Length > 1)
             {
-                // The loop stops at Length - 1, so the last key column is left unset; for a
-                // two-column key only the first is filled.
-                for (int i = 0; i < table.PrimaryKey.Length - 1; i++)
+                for (int i = 0; i < table.PrimaryKey.Length; i++)
                 {
                     row.SetPrimaryKeyValueGuidInt(i);
                 }
@@ -130,12 +128,11 @@ namespace Valsabex.Common.Extensions
         /// </summary>
         public static void SetPrimaryKeyValueGuidInt(this DataRow row, int index)
         {
-            // Non-Guid key columns take the next Int64 from the generator for key column 0,
-            // whatever index was asked for.
+            // Non-Guid key columns take the next Int64 from the generator for that key column.
             if (row.Table.PrimaryKey[index].DataType.Name == "Guid")
                 row[row.Table.PrimaryKey[index]] = Guid.NewGuid();
             else
-                row[row.Table.PrimaryKey[index]] = Data.GetNextValueInt64(row.Table.PrimaryKey[0]);
+                row[row.Table.PrimaryKey[index]] = Data.GetNextValueInt64(row.Table.PrimaryKey[index]);
         }
 
         #region SetValueIfNew
