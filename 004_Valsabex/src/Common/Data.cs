@@ -570,7 +570,7 @@ namespace Valsabex.Common {
         }
 
         public static void DeleteRows(DataTable pTable) {
-            foreach (DataRow r in pTable.Rows) {
+            foreach (DataRow r in pTable.Select()) {
                 r.Delete();
             }
         }
@@ -1120,9 +1120,9 @@ namespace Valsabex.Common {
         }
 
         public static void MergeChangesOnly(DataTable pSrcTable, DataTable pDstTable) {
-            foreach (DataRow srcRow in pSrcTable.Rows) {
-                // The destination needs a primary key for Find. Deleted source rows are enumerated
-                // here too.
+            // The destination needs a primary key for Find. Deleted source rows are left out, as
+            // their key can no longer be read; deletions are not carried over.
+            foreach (DataRow srcRow in pSrcTable.Select("", "", DataViewRowState.CurrentRows)) {
                 DataRow dstRow = pDstTable.Rows.Find(Data.GetPrimaryKeyValues(srcRow));
                 if (dstRow == null)/*add row to destination table*/{
                     dstRow = pDstTable.NewRow();

@@ -102,6 +102,31 @@ namespace Valsabex.Tests.CommonData
         }
 
         [Fact]
+        public void MergeChangesOnly_Tables_SkipsDeletedSourceRows()
+        {
+            var mySrc = Table("T", "Id*:Int32,Name:String", 1, "a", 2, "b");
+            var myDst = mySrc.Copy();
+            mySrc.Rows[0]["Name"] = "a2";
+            mySrc.Rows[1].Delete();
+            mySrc.Rows.Add(3, "c");
+            Data.MergeChangesOnly(mySrc, myDst);
+            Assert.Equal(new object[] { "a2", "b", "c" }, myDst.Select().Select(r => r["Name"]));
+        }
+
+        [Fact]
+        public void DeleteRows_FilteredOrAll_AddedAndDeletedRowsAllowed()
+        {
+            var myTable = Table("T", "Id*:Int32", 1, 2, 3);
+            myTable.Rows.Add(4);
+            Data.DeleteRows(myTable, "Id > 2");
+            Assert.Equal(new object[] { 1, 2 }, myTable.Select().Select(r => r["Id"]));
+            myTable.Rows.Add(5);
+            Data.DeleteRows(myTable);
+            Assert.Empty(myTable.Select());
+            Assert.Equal(3, myTable.Rows.Count);
+        }
+
+        [Fact]
         public void Join_InnerRenamesClashingColumns_LeftKeepsUnmatchedParents()
         {
             var myFirst = Table("First", "Id*:Int32,Name:String", 1, "a", 2, "b");
@@ -312,6 +337,21 @@ namespace Valsabex.Tests.CommonData
             Assert.False(Data.CheckExistColumns(myModel, "Id, Name"));
             Assert.Equal(new[] { "Id" }, Data.GetSchemaDiff(myModel, Table("X", "Name:String")).Select(c => c.ColumnName));
             Assert.True(Data.ContainsTables(new DataSet { Tables = { myModel } }, "M"));
+        }
+
+        [Fact]
+        public void ColumnState_ReadOnlyExpressionsKeyAndAddedRows()
+        {
+            var myTable = Table("T", "Id*:Int32,Name:String", 1, "a");
+            myTable.Columns.Add("Upper", typeof(string), "Name + '!'");
+            Data.ReadOnlyOn(new DataSet { Tables = { myTable } });
+            Data.ReadOnlyOffSafe(myTable, "Name", "Missing", "");
+            Assert.Equal(new[] { true, false, true }, myTable.Columns.Cast<DataColumn>().Select(c => c.ReadOnly));
+            Data.ClearExpressions(myTable);
+            Assert.Equal("", myTable.Columns["Upper"].Expression);
+            Assert.True(Data.ColumnIsPk(myTable.Columns["Id"]) && !Data.ColumnIsPk(myTable.Columns["Name"]));
+            Data.SetAddedRows(myTable);
+            Assert.Equal(DataRowState.Added, myTable.Rows[0].RowState);
         }
 
         [Fact]
