@@ -175,8 +175,8 @@ namespace Valsabex.Common
             }
 
             /// <summary>
-            /// Decodes one frame whose first Split element is the length prefix plus nothing before
-            /// the first '|', so it is dropped.
+            /// Decodes the text of one frame after its length prefix; the first Split element is the
+            /// empty text before the first '|', so it is dropped.
             /// </summary>
             public VerifoneMessage(byte[] pMessageByte, int pMessageStart, int pMessageLength)
             {
@@ -603,9 +603,8 @@ namespace Valsabex.Common
                 }
                 if (len > 0)
                 {
-                    // Starts at the prefix and includes one prefix byte, so the decoded text
-                    // begins with a junk character dropped by the constructor's Split.
-                    var message = new VerifoneMessage(bytes, pos, len + 1);
+                    // Skips the prefix and the closing '|', so the decoded text is "|p0|...|pN".
+                    var message = new VerifoneMessage(bytes, pos + 2, len - 1);
                     retVal.Add(message);
 
                     if (Log != null)
