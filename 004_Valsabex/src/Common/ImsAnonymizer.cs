@@ -20,7 +20,7 @@ namespace Valsabex.Common
 
         public ImsAnonymizer(string anonymizerPath, string imsId, DateTime dateFrom, DateTime dateTo)
         {
-            JavaPath = "\"" + Path.Combine(anonymizerPath, @"jre\bin\java.exe") + "\"";
+            JavaPath = Path.Combine(anonymizerPath, @"jre\bin\java.exe");
             DefaultParams = @"-jar """ + Path.Combine(anonymizerPath, @"target\ims-anonymize-other-1.0-SNAPSHOT.jar") + @"""";
             m_ImsId = imsId;
             m_DateFrom = dateFrom;
