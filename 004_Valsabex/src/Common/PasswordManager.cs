@@ -168,7 +168,7 @@ namespace Valsabex.Common
                     {
                         string lastLogin = reg.GetSetting(string.Format("{0}\\{1}", pSectionName, indLogin), "LastLoginTime", DateTime.MinValue.ToString());
                         string fullName = reg.GetSetting(string.Format("{0}\\{1}", pSectionName, key), "FullName", indLogin);
-                        string encryptedPassword = reg.GetSetting(string.Format("{0}\\{1}", pSectionName, indLogin), "Password", indLogin);
+                        string encryptedPassword = reg.GetSetting(string.Format("{0}\\{1}", pSectionName, indLogin), "Password", pass);
                         loginList.Add(new LoginModel(indLogin, Decrypt(encryptedPassword), fullName, gm.cDateNull(lastLogin)));
                     }
                 }
