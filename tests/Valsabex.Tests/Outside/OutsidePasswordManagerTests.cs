@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using Microsoft.Win32;
 using Valsabex.Common;
 using Xunit;
@@ -12,9 +11,16 @@ namespace Valsabex.Tests.Outside
     {
         private readonly string m_Section = "Tests" + Guid.NewGuid().ToString("N");
 
+        /// <summary>
+        /// The section lies under Software\&lt;ProductName&gt;, the name RegHKCU's own assembly sees.
+        /// </summary>
         public void Dispose()
         {
-            Registry.CurrentUser.DeleteSubKeyTree("Software\\" + Application.ProductName + "\\" + m_Section, false);
+            using (var mySoftware = Registry.CurrentUser.CreateSubKey("Software"))
+            {
+                foreach (string myProduct in mySoftware.GetSubKeyNames())
+                    mySoftware.DeleteSubKeyTree(myProduct + "\\" + m_Section, false);
+            }
         }
 
         [Fact]
