@@ -115,6 +115,7 @@ namespace Valsabex.Tests.Outside
             Assert.Contains("From: " + pFrom + "\n", m_Server.Received(mySubject));
         }
 
+        /// <summary>appSettings are per process, so the program without SmtpHost runs in an AppDomain with its own config file.</summary>
         [Fact]
         public void Mailer_MissingSmtpHostSetting_Throws()
         {
