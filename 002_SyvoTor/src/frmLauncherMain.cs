@@ -219,8 +219,14 @@ namespace SyvoTor
                     throw e.Error;
                 }
 
-                m_UpdateInfo.FullPathInfo[myFileName].IsDownloaded = true;
-                if (IsDownloadFinished())
+                bool isDownloadFinished;
+                // stažení souborů končí v různých vláknech: setup spustí jen to, které dokončí poslední soubor
+                lock (m_UpdateInfo)
+                {
+                    m_UpdateInfo.FullPathInfo[myFileName].IsDownloaded = true;
+                    isDownloadFinished = IsDownloadFinished();
+                }
+                if (isDownloadFinished)
                 {
                     m_Log.WriteLog("SETUP staženo, spouštím");
                     LaunchSetup();

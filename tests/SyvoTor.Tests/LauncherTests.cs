@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
@@ -132,7 +133,7 @@ namespace SyvoTor.Tests
             Assert.Equal(new[] { "a -" }, ProgramArgs());
             Assert.Equal("2.0.0.0", FileVersionInfo.GetVersionInfo(Launcher("Program.exe")).FileVersion);
             Assert.Equal("new data", File.ReadAllText(Launcher("data.txt")));
-            Assert.Contains("Kontrola MD5 OK", Log);
+            Assert.Single(Regex.Matches(Log, "Kontrola MD5 OK"));
             Assert.Equal(2, FileRequests);
             Assert.Empty(Directory.GetFiles(Launcher(""), "*._bak"));
             Assert.False(File.Exists(Downloaded("Program.exe")));
