@@ -36,7 +36,8 @@ namespace SyvoTor
             }
             m_Log = new LogClient.FileLogClient(m_UpdateInfo.SetupDownloadPath, Application.ProductName, true);
             Thread myThread = new Thread(UpdateThread);
-            myThread.Start();
+            // až se zobrazeným oknem: bez handle formuláře vlákno sahá na ovládací prvky přímo a Invoke selže
+            Shown += delegate { myThread.Start(); };
         }
 
         private void UpdateThread()
