@@ -78,10 +78,10 @@ namespace SyvoTor.Tests
             return ArgsOf(Launcher("Program.exe"));
         }
 
-        static void WaitFor(Func<bool> pCondition, string pWhat)
+        void WaitFor(Func<bool> pCondition, string pWhat)
         {
             for (int i = 0; i < 300 && !pCondition(); i++) Thread.Sleep(100);
-            Assert.True(pCondition(), "Timed out waiting for " + pWhat);
+            Assert.True(pCondition(), "Timed out waiting for " + pWhat + ", server: " + String.Join(" | ", Requests) + ", log:\n" + Log);
         }
 
         Process Start(string pExe, string pArgs, bool pRedirect)
@@ -105,11 +105,10 @@ namespace SyvoTor.Tests
             WaitFor(() => Requests.Length > 0, "the server");
         }
 
-        Process RunLauncher(string pArgs, bool pWaitForExit = true)
+        void RunLauncher(string pArgs, bool pWaitForExit = true)
         {
             Process myLauncher = Start(Launcher("SyvoTor.exe"), pArgs, false);
             if (pWaitForExit) WaitFor(() => myLauncher.HasExited, "the launcher to exit");
-            return myLauncher;
         }
 
         [Fact]
