@@ -36,7 +36,8 @@ namespace SyvoTor
             }
             m_Log = new LogClient.FileLogClient(m_UpdateInfo.SetupDownloadPath, Application.ProductName, true);
             Thread myThread = new Thread(UpdateThread);
-            myThread.Start();
+            // až se zobrazeným oknem: bez handle formuláře vlákno sahá na ovládací prvky přímo a Invoke selže
+            Shown += delegate { myThread.Start(); };
         }
 
         private void UpdateThread()
@@ -219,8 +220,14 @@ namespace SyvoTor
                     throw e.Error;
                 }
 
-                m_UpdateInfo.FullPathInfo[myFileName].IsDownloaded = true;
-                if (IsDownloadFinished())
+                bool isDownloadFinished;
+                // stažení souborů končí v různých vláknech: setup spustí jen to, které dokončí poslední soubor
+                lock (m_UpdateInfo)
+                {
+                    m_UpdateInfo.FullPathInfo[myFileName].IsDownloaded = true;
+                    isDownloadFinished = IsDownloadFinished();
+                }
+                if (isDownloadFinished)
                 {
                     m_Log.WriteLog("SETUP staženo, spouštím");
                     LaunchSetup();
