@@ -60,6 +60,7 @@ namespace Valsabex.Common
         public VerifyStates GetRefreshedVerifyState()
         {
             VerifyResult = VerifyStates.OK;
+            if (m_Message.Messages == null) return VerifyResult;
             foreach (SMessage m in m_Message.Messages)
             {
                 if (m.Type == MsgType.Error || m.Type == MsgType.Exception)

@@ -9,7 +9,7 @@ namespace Valsabex.Common
       public static string ToString(decimal pNumber)
       {
          long num1 = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) / 100L;
-         long num2 = System.Convert.ToInt64(decimal.Remainder(decimal.Multiply(pNumber, 100m), 100m));
+         long num2 = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) % 100L;
          return Strings.Trim(ConvNbr2Words(num1) + GetEnd(":złotych:złoty:złote:złotych:", (int)num1) + ConvNbr2Words(num2) + GetEnd(":groszy:grosz:grosze:groszy:", (int)num2));
       }
 

@@ -526,7 +526,7 @@ namespace Valsabex.Common {
                 if (gm.cBoolNull(crosJoinDR[0]) && currentRows.Length == 0) {
                     var dtRowToSave = pConTable.NewRow();
                     Data.SetPrimaryKeyValue(dtRowToSave);
-                    Data.SetSystemFields(dtRowToSave, null, null);
+                    Data.SetSystemFields(dtRowToSave, DBNull.Value, DBNull.Value);
                     Data.CopyValuesSafe(crosJoinDR, dtRowToSave);
                     pConTable.Rows.Add(dtRowToSave);
                 }

@@ -74,7 +74,7 @@ namespace Valsabex.Common
 
         public DicProp Copy()
         {
-            return new DicProp(FullName, VisibleCols, PkName);
+            return new DicProp(FullName) { VisibleCols = VisibleCols, PkName = PkName };
         }
 
     }

@@ -23,7 +23,7 @@ namespace Valsabex.Common
             string smtpAccStr = ConfigurationManager.AppSettings[String.Format("Smtp.{0}", pConfigAccountName)];
             StringDic smtpAcc = new StringDic(smtpAccStr, ';', '=');
             this.From = new MailAddress(smtpAcc["Address"], smtpAcc["DisplayName"], Encoding.UTF8);
-            Smtp = new SmtpClient(smtpAcc["Host"], Int16.Parse(smtpAcc["Port"]));
+            Smtp = new SmtpClient(smtpAcc["Host"], int.Parse(smtpAcc["Port"]));
             Smtp.Credentials = new NetworkCredential(smtpAcc["Login"], smtpAcc["Pass"]);
             if (smtpAcc.ContainsKey("SSL") && smtpAcc["SSL"] == "1")
                 Smtp.EnableSsl = true;
@@ -38,7 +38,7 @@ namespace Valsabex.Common
         {
             this.From = new MailAddress(ConfigurationManager.AppSettings["SmtpMailFromAddress"], ConfigurationManager.AppSettings["SmtpMailFromDisplayName"]);
             Smtp = new SmtpClient(ConfigurationManager.AppSettings["SmtpHost"],
-                Int16.Parse(ConfigurationManager.AppSettings["SmtpPort"]));
+                int.Parse(ConfigurationManager.AppSettings["SmtpPort"]));
             Smtp.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["SmtpLogin"], ConfigurationManager.AppSettings["SmtpPass"]);
             if (ConfigurationManager.AppSettings["SmtpSSL"] != null && ConfigurationManager.AppSettings["SmtpSSL"] == "1")
                 Smtp.EnableSsl = true;

@@ -135,6 +135,14 @@ namespace Valsabex.Tests.CommonData
             Assert.Equal("Red", myCopy.GetValue(1, null));
         }
 
+        [Fact]
+        public void DicProp_CopyKeepsParsedNameAndExt()
+        {
+            var myProp = new DicProp("Vat([Code],Label)");
+            var myCopy = myProp.Copy();
+            Assert.Equal(new object[] { "Vat", "Vat([Code],Label)", "Code", "Label", true }, new object[] { myCopy.Name, myCopy.FullName, myCopy.PkName, myCopy.VisibleCols, myCopy.IsExt });
+        }
+
         [Theory]
         [InlineData("Color([id],value,Key)", "Color", "id", "value,Key")]
         [InlineData("Color(value)", "Color", "", "value")]

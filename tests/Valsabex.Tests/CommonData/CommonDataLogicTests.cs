@@ -53,6 +53,12 @@ namespace Valsabex.Tests.CommonData
         }
 
         [Fact]
+        public void VerifyState_SinkWithoutMessagesIsOK()
+        {
+            Assert.Equal(VerifyStates.OK, new BaseLogic(null, new MessageNull()).GetRefreshedVerifyState());
+        }
+
+        [Fact]
         public void BaseLogic_RootRowGivesIdAndState_SecondLogicSharesMessages()
         {
             var myTable = Table("Doc", "Id*:Guid,Name:String");

@@ -167,6 +167,23 @@ namespace Valsabex.Tests.CommonData
             Assert.Equal(new object[] { -1L, 2, 7 }, myAdded.ItemArray);
         }
 
+        [Fact]
+        public void CrossJoin_ToConLeavesAuditColumnsEmpty()
+        {
+            var myDs = new DataSet();
+            myDs.Tables.Add(Table("dtUser", "IdUser*:Int32", 1));
+            myDs.Tables.Add(Table("dtRole", "IdRole*:Int32", 7, 8));
+            var myCon = Table("con", "Id*:Int64,IdUser:Int32,IdRole:Int32,CreatedBy:Int32,OwnerId:Guid", 1L, 1, 8, 5, Guid.Empty);
+            var myCross = Data.CrossJoinPrepare(myDs, myDs.Tables["dtUser"].Columns["IdUser"], myDs.Tables["dtRole"].Columns["IdRole"], myCon, "dtRole.IdRole");
+
+            Data.SetValue(true, myCross.Select("IdRole = 7"), "IsChecked");
+            Data.SetValue(false, myCross.Select("IdRole = 8"), "IsChecked");
+            Data.CrossJoinToCon(myCross, myCon);
+
+            Assert.Equal(DataRowState.Deleted, myCon.Rows[0].RowState);
+            Assert.Equal(new object[] { -1L, 1, 7, DBNull.Value, DBNull.Value }, Assert.Single(myCon.Select()).ItemArray);
+        }
+
         [Theory]
         [InlineData(new long[0], -1L)]
         [InlineData(new long[] { 3, 4 }, -1L)]

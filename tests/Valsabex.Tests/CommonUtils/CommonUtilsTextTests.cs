@@ -64,6 +64,7 @@ namespace Valsabex.Tests.CommonUtils
         [InlineData("22013.10", "dwadzieścia dwa tysiące trzynaście złotych dziesięć groszy")]
         [InlineData("2000000", "dwa miliony złotych zero groszy")]
         [InlineData("5012001.99", "pięć milionów dwanaście tysięcy jeden złotych dziewięćdziesiąt dziewięć groszy")]
+        [InlineData("12.999", "trzynaście złotych zero groszy")]
         public void Currency_SpellsAmountInPolishWords(string pAmount, string pExpected)
         {
             Assert.Equal(pExpected, Currency.ToString(decimal.Parse(pAmount, System.Globalization.CultureInfo.InvariantCulture)));

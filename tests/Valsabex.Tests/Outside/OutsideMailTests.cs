@@ -115,6 +115,12 @@ namespace Valsabex.Tests.Outside
             Assert.Contains("From: " + pFrom + "\n", m_Server.Received(mySubject));
         }
 
+        [Fact]
+        public void SmtpAccount_PortAbove32767()
+        {
+            Assert.Equal(40025, new SmtpAccount("HighPort").Smtp.Port);
+        }
+
         /// <summary>appSettings are per process, so the program without SmtpHost runs in an AppDomain with its own config file.</summary>
         [Fact]
         public void Mailer_MissingSmtpHostSetting_Throws()
