@@ -161,8 +161,8 @@ namespace Valsabex.Common
 
         private static string ReplaceIfXp(string value)
         {
-            if (OsVersion.ToLower().Contains("xp"))
-                return value.Replace("https", "http");
+            if (OsVersion.ToLower().Contains("xp") && value.StartsWith("https://"))
+                return "http://" + value.Substring("https://".Length);
             else
                 return value;
         }

@@ -33,6 +33,8 @@ namespace Valsabex.Common
                 }
                 if (PkName.Length > 0 && visCols.Length > 1)
                     this.VisibleCols = this.VisibleCols.Replace("[" + this.PkName + "],", "");
+                else if (PkName.Length > 0)
+                    this.VisibleCols = "*";
 
                 this.VisibleCols = this.VisibleCols.Replace("[", "").Replace("]", "");
             }

@@ -59,12 +59,14 @@ namespace Valsabex.Common
         }
 
         /// <summary>
-        /// This overload does not call PrepareSmtpClient, so the client must already exist, because
-        /// Init writes credentials to it.
+        /// The sender is m_From, so with the parameterless constructor Mail.From must be set before
+        /// Send.
         /// </summary>
         public void PrepareMail(List<MailAddress> pRecipientsList, string pSubject, string pBody)
         {
+            PrepareSmtpClient();
             m_Mail = new MailMessage();
+            m_Encoding = Encoding.Default;
             foreach (MailAddress recipient in pRecipientsList)
             {
                 m_Mail.To.Add(recipient);

@@ -21,7 +21,7 @@ namespace Valsabex.Common
             Type t = typeof(T);
             foreach (Enum val in Enum.GetValues(t))
             {
-                if (((StringValue[])t.GetField(val.ToString()).GetCustomAttributes(typeof(StringValue), false))[0].Value.Equals(value))
+                if (GetString(val)?.Equals(value) == true)
                 {
                     return (T)Convert.ChangeType(val, typeof(T));
                 }

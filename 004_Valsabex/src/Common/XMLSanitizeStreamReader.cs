@@ -50,5 +50,12 @@ namespace Valsabex.Common
             }
             return character;
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _internal.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }

@@ -34,7 +34,8 @@ namespace Valsabex.Common
         public XmlOsozEdi(string pFileNamePath)
         {
             m_XmlDoc = new XmlDocument();
-            m_XmlDoc.Load(new XMLSanitizeStreamReader(pFileNamePath));
+            using (var myReader = new XMLSanitizeStreamReader(pFileNamePath))
+                m_XmlDoc.Load(myReader);
             m_NameSpaceMan = new XmlNamespaceManager(m_XmlDoc.NameTable);
             m_NameSpaceMan.AddNamespace("ns", m_NameSpace);
             m_XmlNodeDokumenty = GetNodeDokumenty();

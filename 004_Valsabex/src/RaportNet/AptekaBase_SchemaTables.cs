@@ -361,9 +361,9 @@ namespace RaportNet
             dt.Columns["ExtKeyTransaction"].MaxLength = 24;
             dt.Columns["Series"].MaxLength = 30;
             dt.Columns["Supplier"].MaxLength = 256;
-            // CareProvider gets the same 15-character limit as CareProviderRegon.
+            // CareProvider is a name, so it gets the same limit as Supplier.
             dt.Columns["CareProviderRegon"].MaxLength = 15;
-            dt.Columns["CareProvider"].MaxLength = 15;
+            dt.Columns["CareProvider"].MaxLength = 256;
 
             // The table is added to the DataSet only after all limits are set, so the DataSet
             // always holds the finished layout.

@@ -64,11 +64,11 @@ namespace Valsabex.Sql
           break;
         case "Decimal":
           param.SqlDbType = SqlDbType.Decimal;
-          // Precision 19 and scale 4 allow 15 integer digits and 4 fraction digits. This differs
-          // from the NUMERIC(20,6) used for this engine's column definitions.
-          param.Size = 9;
-          param.Precision = 19;
-          param.Scale = 4;
+          // Precision 20 and scale 6 match the NUMERIC(20,6) used for this engine's column
+          // definitions.
+          param.Size = 13;
+          param.Precision = 20;
+          param.Scale = 6;
           break;
         case "Guid":
           param.SqlDbType = SqlDbType.UniqueIdentifier;
@@ -173,6 +173,6 @@ namespace Valsabex.Sql
 
     public string IfExistsElse => "IF EXISTS({0}) \r\nBEGIN \r\n{1} \r\nEND ELSE BEGIN \r\n{2} \r\nEND\r\nGO\r\n\r\n";
 
-    public override string Lock => " WITH LOCK";
+    public override string Lock => " WITH (UPDLOCK)";
   }
 }

@@ -491,6 +491,6 @@ namespace Valsabex.Sql
 
     public string IfExistsElse => "IF EXISTS({0}) \r\nBEGIN \r\n{1} \r\nEND ELSE BEGIN \r\n{2} \r\nEND\r\nGO\r\n\r\n";
 
-    public override string Lock => " WITH LOCK";
+    public override string Lock => " WITH (UPDLOCK)";
   }
 }

@@ -259,7 +259,7 @@ namespace Valsabex.Sql
 					break;
 
 				case 1:
-					sb = sb + " <> " + GetSqlValue(pList[0], typeof(T));
+					sb = sb + " <> " + GetSqlValue(pList[0], pList[0].GetType());
 					break;
 
 				default:

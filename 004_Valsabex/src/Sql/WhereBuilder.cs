@@ -240,7 +240,7 @@ namespace Valsabex.Sql
 
 			if (conditions.Count > 0)
 			{
-				result = string.Join(" OR ", conditions.ToArray());
+				result = "(" + string.Join(" OR ", conditions.ToArray()) + ")";
 			}
 
 			return result;

@@ -147,6 +147,7 @@ namespace Valsabex.Tests.CommonData
         [InlineData("Color([id],value,Key)", "Color", "id", "value,Key")]
         [InlineData("Color(value)", "Color", "", "value")]
         [InlineData(" Color ", "Color", "", "*")]
+        [InlineData("Color([id])", "Color", "id", "*")]
         public void DicProp_ParsesNameKeyAndVisibleColumns(string pFullName, string pName, string pPk, string pVisible)
         {
             var myProp = new DicProp(pFullName);

@@ -46,6 +46,7 @@ namespace Valsabex.Tests.CommonData
             var myTable = Table("T", "Name:String", "abc", "abc ", "x", "y");
             myTable.Rows[3].Delete();
             Assert.Equal(new[] { "abc", "x", "y" }, myTable.Rows.Cast<DataRow>().Distinct<string>("Name"));
+            Assert.Equal(new string[] { null }, Table("N", "Name:String", DBNull.Value).Rows.Cast<DataRow>().Distinct<string>("Name"));
             Assert.Equal(new[] { "abc", "x" }, myTable.DistinctCast<string>("Name"));
             Assert.Equal(new[] { "y" }, myTable.SelectWithDeleted("", "", DataViewRowState.Deleted).Select(r => r["Name", DataRowVersion.Original]));
             Assert.Throws<InvalidOperationException>(() => myTable.SelectWithDeleted("Name = 'none'"));
@@ -180,6 +181,7 @@ namespace Valsabex.Tests.CommonData
         {
             Assert.Equal(new[] { "a", "b" }, "a,, b ,".ToParams());
             Assert.Equal("x \"y\"", "  \"x \"y\"\" ".Unquote());
+            Assert.Equal("", " \" ".Unquote());
             Assert.Equal("48601", "+48 (601)".OnlyNumbers());
             Assert.True("0123".IsOnlyNumbers());
             Assert.False("".IsOnlyNumbers());

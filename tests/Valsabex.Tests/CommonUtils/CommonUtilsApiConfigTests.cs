@@ -22,7 +22,7 @@ namespace Valsabex.Tests.CommonUtils
 
                 ApiConfig.OsVersion = "Microsoft Windows XP";
                 ApiConfig.Init(myDic);
-                Assert.Equal("http://log.test/http", ApiConfig.LogApiUrl);
+                Assert.Equal("http://log.test/https", ApiConfig.LogApiUrl);
                 Assert.Equal("http://sariel-dev1.test/api", ApiConfig.SarielApiUrl);
 
                 ApiConfig.OsVersion = " ";

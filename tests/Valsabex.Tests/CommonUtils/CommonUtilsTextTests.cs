@@ -15,6 +15,7 @@ namespace Valsabex.Tests.CommonUtils
         public enum Colour
         {
             [StringValue("czerwony")] Red,
+            Blue, // bez atrybutu StringValue
             [StringValue("zielony")] Green,
         }
 

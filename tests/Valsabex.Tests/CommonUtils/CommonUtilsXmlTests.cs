@@ -119,6 +119,8 @@ namespace Valsabex.Tests.CommonUtils
         {
             File.WriteAllText(m_File, cInvoice);
             var myEdi = new XmlOsozEdi(m_File);
+            // Plik jest po wczytaniu zamknięty, więc można go otworzyć na wyłączność.
+            File.Open(m_File, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             XmlValidator myValidator = myEdi.Validate();
             Assert.Empty(myValidator.Errors);
             Assert.True(myValidator.IsValidXml);

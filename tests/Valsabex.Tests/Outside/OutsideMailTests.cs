@@ -84,6 +84,16 @@ namespace Valsabex.Tests.Outside
         }
 
         [Fact]
+        public void Mailer_ConfigSettings_RecipientListOverloadPreparesClient()
+        {
+            var myMailer = new Mailer();
+            myMailer.PrepareMail(new[] { new MailAddress("klient@example.test") }.ToList(), "Lista adresatow", "-");
+            myMailer.Mail.From = new MailAddress("biuro@valsabex.test");
+            Assert.True(myMailer.Send());
+            Assert.Contains("RCPT TO: klient@example.test\n", m_Server.Received("Lista adresatow"));
+        }
+
+        [Fact]
         public void Mailer_GivenSettings_SendsToParsedRecipients()
         {
             var myRecipients = MailAddressExt.GetMailAddressExtList("TO:Jan Nowak <jan@example.test>; DW:ewa@example.test, UDW:Szef [szef@example.test]");

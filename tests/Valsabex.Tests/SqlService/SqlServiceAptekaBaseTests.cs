@@ -69,7 +69,7 @@ namespace Valsabex.Tests.SqlService
         [InlineData("RNOrderItem", 10, "OrderExtKey,ExtKey,ExtKeyItem,ItemIndex,ItemName,Quantity,IsCu", "OrderExtKey(32),ExtKey(32),ExtKeyItem(32),ItemIndex(32),ItemName(128),NumberKsBloz(32),NumberBazyl(32),Note(100)", "Note")]
         [InlineData("Sale", 22, "", "ExtKey(32),ExtKeyItem(32),ExtKeyPurchase(64),DocTypeKey(8),ExtKeyDoctor(20),Operator(50),ExtKeyTransaction(24),ExtKeyC(30),EmployeeId(16),ZsmoplBuyerType(5)", "TotalAmountPaidByPatient:Decimal")]
         [InlineData("SaleReport", 7, "ExtKey,ItemName,Quantity", "SellerName(100),ExtKey(32),ItemName(128)", "PurchaseValueNet:Decimal")]
-        [InlineData("ReportItem", 25, "", "ExtKey(32),ExtKeyItem(32),ItemName(128),NumberEAN(32),NumberKsBloz(32),NumberBazyl(32),ExtKeyTransaction(24),Series(30),Supplier(256),CareProviderRegon(15),CareProvider(15)", "IsPrescription:Boolean")]
+        [InlineData("ReportItem", 25, "", "ExtKey(32),ExtKeyItem(32),ItemName(128),NumberEAN(32),NumberKsBloz(32),NumberBazyl(32),ExtKeyTransaction(24),Series(30),Supplier(256),CareProviderRegon(15),CareProvider(256)", "IsPrescription:Boolean")]
         public void SqlService_AptekaBase_TableLayouts(string pName, int pCount, string pRequired, string pLimits, string pLast)
         {
             var myDs = new DataSet();

@@ -102,6 +102,7 @@ namespace Valsabex.Tests.SqlService
         {
             Assert.Equal("Kod IN ('a''1', 'b')", m_Ms.GetWhereListIn("Kod", new[] { "a'1", "b" }));
             Assert.Equal("Kod <> 'a'", m_Ms.GetWhereListNotIn("Kod", new[] { "a" }));
+            Assert.Equal("Id <> 5", m_Ms.GetWhereListNotIn("Id", new List<object> { 5 }));
             Assert.ThrowsAny<Exception>(() => m_Ms.GetWhereListIn("Kod", new[] { "a", null }));
         }
 
@@ -185,6 +186,7 @@ namespace Valsabex.Tests.SqlService
             Assert.Throws<NotImplementedException>(() => m_Ms.GetSeqNextVal("S"));
             Assert.Equal("[dbo].[T]", m_Ms.QuotedName("[dbo].[T]"));
             Assert.Equal("[T]", m_Ms.QuotedName("T"));
+            SqlServiceTSql.AssertValid("SELECT * FROM [T]" + m_Ms.Lock);
         }
 
         [Fact]

@@ -212,6 +212,9 @@ namespace Valsabex.Tests.SqlService
             var myParam = m_Ms.GetSqlParam(new DataColumn("D", typeof(decimal)), DataRowVersion.Current);
             Assert.Equal(19, myParam.Precision);
             Assert.Equal(4, myParam.Scale);
+            // SQL CE columns are NUMERIC(20,6), so its parameters keep six fraction digits.
+            myParam = new MsSqlCeSqlBuilder().GetSqlParam(new DataColumn("D", typeof(decimal)), DataRowVersion.Current);
+            Assert.Equal(new byte[] { 20, 6 }, new[] { myParam.Precision, myParam.Scale });
             Assert.Throws<Exception>(() => m_Ms.GetSqlParam(new DataColumn("T", typeof(TimeSpan)), DataRowVersion.Current));
             Assert.Throws<Exception>(() => new MsSqlCeSqlBuilder().GetSqlParam(new DataColumn("B", typeof(byte)), DataRowVersion.Current));
         }

@@ -80,7 +80,7 @@ namespace Valsabex.Tests.SqlService
             var myWhere = new WhereBuilder();
             myWhere.AppendAndIn("Id", new List<int> { 1, 2 });
             Assert.False(myWhere.AddAND(WhereBuilder.GetClause("G", new Guid[0])));
-            myWhere.AddAND(WhereBuilder.GetClause("G", new[] { new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff"), Guid.Empty }));
+            myWhere.AppendAnd(WhereBuilder.GetClause("G", new[] { new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff"), Guid.Empty }));
             myWhere.AppendAnd(WhereBuilder.GetClauseNotIn("Kod", new[] { "a" }));
             myWhere.AddParamListIn("@lista", new[] { 1, 2, 3 });
 

@@ -80,7 +80,7 @@ namespace Valsabex.Common.Extensions
                 T dest = gm.cCastNull<T>(dr[columnName, dr.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current], null);
                 // Strings are trimmed before comparison, so "abc" and "abc " count as one value.
                 if (typeof(T).GetTypeName() == "String")
-                    dest = (T)(object)dest.ToString().Trim();
+                    dest = (T)(object)dest?.ToString().Trim();
 
                 // List.Contains keeps first-seen order but makes the pass quadratic in the number
                 // of rows.

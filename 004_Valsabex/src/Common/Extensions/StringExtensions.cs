@@ -28,7 +28,7 @@ namespace Valsabex.Common.Extensions
             // Only one pair of surrounding double quotes is removed, and only after outer
             // whitespace is trimmed.
             if (str.StartsWith("\"") && str.EndsWith("\""))
-                str = str.Substring(1, str.Length - 2);
+                str = str.Substring(1, System.Math.Max(0, str.Length - 2));
 
             return str;
         }
