@@ -154,13 +154,18 @@ namespace Valsabex.Tests.UtilsData
         }
 
         [Fact]
-        public void EnableConstraintsFast_StillRejectsNullsInNotNullColumns()
+        public void EnableConstraintsFast_StillRejectsNullsInNotNullColumns_AlsoAfterAKeyFailure()
         {
             var mySet = new DataSet { EnforceConstraints = false };
             var myTable = mySet.Tables.Add("T");
             myTable.Columns.Add("Name", typeof(string)).AllowDBNull = false;
+            myTable.Constraints.Add(new UniqueConstraint(myTable.Columns["Name"]));
             myTable.Rows.Add("a");
+            var myTwin = myTable.Rows.Add("a");
 
+            Assert.Throws<ConstraintException>(() => mySet.EnableConstraintsFast());
+            Assert.False(myTable.Columns["Name"].AllowDBNull);
+            myTable.Rows.Remove(myTwin);
             mySet.EnableConstraintsFast();
             Assert.True(mySet.EnforceConstraints);
             Assert.Throws<NoNullAllowedException>(() => myTable.Rows.Add(DBNull.Value));
@@ -176,6 +181,7 @@ namespace Valsabex.Tests.UtilsData
             myChild.Columns.Add("PersonId", typeof(int));
             mySource.Tables.Add(myParent);
             mySource.Relations.Add("Rel", myParent.Columns["Id"], myChild.Columns["PersonId"]);
+            mySource.Relations.Add("Loose", myParent.Columns["Id"], mySource.Tables.Add("Loose").Columns.Add("PersonId", typeof(int)), false);
             var myDestination = new DataSet();
             myDestination.Tables.Add("People");
 
@@ -183,7 +189,7 @@ namespace Valsabex.Tests.UtilsData
             myDestination.MoveTable(myParent, true);
 
             Assert.Same(myParent, myDestination.Tables["People"]);
-            Assert.Equal(new[] { "Child" }, mySource.Tables.AsEnumerable().Select(t => t.TableName));
+            Assert.Equal(new[] { "Child", "Loose" }, mySource.Tables.AsEnumerable().Select(t => t.TableName));
             Assert.Empty(mySource.Relations);
             Assert.Empty(myChild.Constraints);
             Assert.Equal(3, myParent.Rows.Count);

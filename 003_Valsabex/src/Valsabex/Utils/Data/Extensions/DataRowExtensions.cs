@@ -295,11 +295,10 @@ namespace Valsabex.Utils.Data.Extensions
     {
       // Throws NullReferenceException when the column does not exist.
       var isReadOnly = row.Table.Columns[columnName].ReadOnly;
-      // The flag is restored only after a successful write; if the assignment throws, the column
-      // is left writable.
+      // The flag is restored also when the assignment throws.
       if (isReadOnly) row.Table.Columns[columnName].ReadOnly = false;
-      row[columnName] = value;
-      if (isReadOnly) row.Table.Columns[columnName].ReadOnly = true;
+      try { row[columnName] = value; }
+      finally { if (isReadOnly) row.Table.Columns[columnName].ReadOnly = true; }
     }
 
     /// <summary> Wykonuje edycję wiersza w bloku BeginEdit/EndEdit, a w razie błędu ją anuluje. </summary>

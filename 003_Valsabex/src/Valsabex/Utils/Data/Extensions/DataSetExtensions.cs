@@ -41,10 +41,9 @@ namespace Valsabex.Utils.Data.Extensions
       foreach (var col in nonNullColumns)
         col.AllowDBNull = true;
       // Throws ConstraintException if keys or relations are violated; the columns loosened above
-      // then keep AllowDBNull = true.
-      ds.EnforceConstraints = true;
-      foreach (var col in nonNullColumns)
-        col.AllowDBNull = false;
+      // get AllowDBNull = false back all the same.
+      try { ds.EnforceConstraints = true; }
+      finally { foreach (var col in nonNullColumns) col.AllowDBNull = false; }
     }
 
     /// <summary> Szybka funkcja mergowania dwóch <see cref="DataSet"/> z wyłączeniem wymuszenia własności dla wierszy. </summary>
@@ -66,10 +65,9 @@ namespace Valsabex.Utils.Data.Extensions
       // way.
       var enableConstraints = destination.EnforceConstraints;
       destination.EnforceConstraints = false;
-      // If Merge throws, EnforceConstraints stays false on the destination.
-      destination.Merge(source, preserveChanges, missingSchemaAction);
-      if (enableConstraints)
-        destination.EnableConstraintsFast();
+      // If Merge throws, the previous setting is restored all the same.
+      try { destination.Merge(source, preserveChanges, missingSchemaAction); }
+      finally { if (enableConstraints) destination.EnableConstraintsFast(); }
     }
 
     /// <summary> Szybka funkcja mergowania <see cref="DataTable"/> do <see cref="DataSet"/> z ominięciem wine wierszy docelowych. </summary>
@@ -91,9 +89,8 @@ namespace Valsabex.Utils.Data.Extensions
       // only if they were on before.
       var enableConstraints = destination.EnforceConstraints;
       destination.EnforceConstraints = false;
-      destination.Merge(source, preserveChanges, missingSchemaAction);
-      if (enableConstraints)
-        destination.EnableConstraintsFast();
+      try { destination.Merge(source, preserveChanges, missingSchemaAction); }
+      finally { if (enableConstraints) destination.EnableConstraintsFast(); }
     }
 
     /// <summary> Szybka funkcja mergowania wierszy do <see cref="DataSet"/> z ominięciem wine wierszy docelowych. </summary>
@@ -114,9 +111,8 @@ namespace Valsabex.Utils.Data.Extensions
       // Same pattern as the DataSet overload, applied to a loose array of rows.
       var enableConstraints = destination.EnforceConstraints;
       destination.EnforceConstraints = false;
-      destination.Merge(source, preserveChanges, missingSchemaAction);
-      if (enableConstraints)
-        destination.EnableConstraintsFast();
+      try { destination.Merge(source, preserveChanges, missingSchemaAction); }
+      finally { if (enableConstraints) destination.EnableConstraintsFast(); }
     }
 
     /// <summary> Przenosi tabelę pomiędzy 2 obiektami <see cref="DataSet"/>a.  </summary>
@@ -145,9 +141,8 @@ namespace Valsabex.Utils.Data.Extensions
           // A table that still takes part in a relation cannot be removed from its set, so
           // relations go first.
           table.DataSet.Relations.Remove(item);
-          // Throws when the relation has no child key constraint, because the reference is then
-          // null.
-          constraint.Table.Constraints.Remove(constraint);
+          // A relation created without constraints has no child key constraint to drop.
+          constraint?.Table.Constraints.Remove(constraint);
         }
         // Usunięcie tabeli z pierwotnego datasetu.
         table.DataSet.Tables.Remove(table);
