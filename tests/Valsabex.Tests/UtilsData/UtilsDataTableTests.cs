@@ -188,8 +188,12 @@ namespace Valsabex.Tests.UtilsData
             myTable.Columns.Add("Day", typeof(DateTime));
             myTable.Rows.Add("a,b", 1.5m, new DateTime(2024, 1, 2));
             myTable.Rows.Add("say \"hi\"", DBNull.Value, DBNull.Value);
+            myTable.Rows.Add("x\ny", 2m, DBNull.Value);
+            myTable.Rows.Add("gone", 3m, DBNull.Value);
+            myTable.AcceptChanges();
+            myTable.Rows[3].Delete();
 
-            Assert.Equal("\"Name\",\"Amount\",\"Day\"\r\n\"a,b\",1.5,2024-01-02\r\n\"say \"\"hi\"\"\",,\r\n".Replace("\r\n", Environment.NewLine),
+            Assert.Equal("\"Name\",\"Amount\",\"Day\"\r\n\"a,b\",1.5,2024-01-02\r\n\"say \"\"hi\"\"\",,\r\n\"x\ny\",2,\r\n".Replace("\r\n", Environment.NewLine),
                 myTable.ConvertToCsv(',', null, "yyyy-MM-dd").ToString());
             Assert.Equal("a,b;1,5;", myTable.ConvertToCsv(';', new CultureInfo("pl-PL"), "").ToString().Split('\n')[1].Substring(0, 8));
             Assert.StartsWith("\"Name\"\t\"Amount\"\t\"Day\"" + Environment.NewLine + "a,b\t1.5\t", myTable.ConvertToTsv().ToString());
@@ -248,10 +252,12 @@ namespace Valsabex.Tests.UtilsData
             myTarget.Columns.Add("Name", typeof(string));
             myTarget.Columns.Add("Other", typeof(int));
 
-            myTarget.CopyValuesFrom(People());
+            var mySource = People();
+            mySource.Rows[1].Delete();
+            myTarget.CopyValuesFrom(mySource);
             myTarget.CopyValuesFrom(People().Select("Id = 2"), "Name");
 
-            Assert.Equal(new object[] { "Ala", "Ola", "Ala", "Ola" }, Column(myTarget, "Name"));
+            Assert.Equal(new object[] { "Ala", "Ala", "Ola" }, Column(myTarget, "Name"));
             Assert.All(myTarget.Rows.Cast<DataRow>(), r => Assert.Equal(DataRowState.Added, r.RowState));
             Assert.Throws<ArgumentException>(() => myTarget.CopyValuesFrom(People(), "Id"));
         }
@@ -264,13 +270,14 @@ namespace Valsabex.Tests.UtilsData
         }
 
         [Fact]
-        public void AddRowNumberColumn_ReplacesColumnAndNumbersRows()
+        public void AddRowNumberColumn_ReplacesColumnAndNumbersCurrentRows()
         {
             var myTable = People();
             myTable.Columns.Add("No", typeof(string));
+            myTable.Rows[1].Delete();
             myTable.AddRowNumberColumn("No", 10);
             Assert.Equal(typeof(int), myTable.Columns["No"].DataType);
-            Assert.Equal(new object[] { 10, 11, 12 }, Column(myTable, "No"));
+            Assert.Equal(new object[] { 10, 11 }, myTable.AsEnumerableWithoutDeleted().Select(r => r["No"]));
         }
 
         [Fact]

@@ -527,7 +527,7 @@ namespace Valsabex.Utils.Data.Extensions
     /// <param name="table">     Tabela do zasilania. </param>
     /// <param name="source"> Tabela danych do przelania. </param>
     /// <param name="columnNames"> Lista kolumn które mają zostać brane pod uwagę jako matchowe. </param>
-    public static void CopyValuesFrom(this DataTable table, DataTable source, params string[] columnNames) => CopyValuesFrom(table, source.AsEnumerable().ToList(source.Rows.Count), columnNames);
+    public static void CopyValuesFrom(this DataTable table, DataTable source, params string[] columnNames) => CopyValuesFrom(table, source.AsEnumerableWithoutDeleted().ToList(source.Rows.Count), columnNames);
 
     /// <summary> Modyfikuje bieżącą tabelę, dodając do niej wiersze z tabeli źródłowej.  </summary>
     /// <param name="table">     Tabela do zasilania. </param>
@@ -581,14 +581,14 @@ namespace Valsabex.Utils.Data.Extensions
       // Dodanie nagłówków.
       for (int i = 0; i < dt.Columns.Count; i++)
       {
-        // Headers are always quoted, but quotes inside a column name are not doubled.
-        sb.Append("\"" + dt.Columns[i].ColumnName + "\"");
+        // Headers are always quoted, with quotes inside a column name doubled.
+        sb.Append("\"" + dt.Columns[i].ColumnName.Replace("\"", "\"\"") + "\"");
         if (i < dt.Columns.Count - 1) sb.Append(separator);
       }
       sb.AppendLine();
 
       // Dodanie wartości.
-      foreach (DataRow dr in dt.Rows)
+      foreach (DataRow dr in dt.AsEnumerableWithoutDeleted())
       {
         for (int i = 0; i < dt.Columns.Count; i++)
         {
@@ -598,9 +598,8 @@ namespace Valsabex.Utils.Data.Extensions
           // DBNull formats as an empty string and is written as an empty field.
           if (dr[i] != null && dr[i] != DBNull.Value)
           {
-            // Fields are quoted only when they contain the separator or a quote; a line break in a
-            // value is not quoted and splits the record.
-            if (text.Contains(separator) || text.Contains("\""))
+            // Fields are quoted only when they contain the separator, a quote or a line break.
+            if (text.Contains(separator) || text.Contains("\"") || text.Contains("\n") || text.Contains("\r"))
             {
               // Inner quotes are doubled, e.g. a"b becomes "a""b".
               text = "\"" + text.Replace("\"", "\"\"") + "\"";
@@ -767,9 +766,9 @@ namespace Valsabex.Utils.Data.Extensions
         table.Columns.Remove(columnName);
       table.Columns.Add(columnName, typeof(int));
       int counter = startNumber;
-      // Numbers follow the order of the row collection, including Deleted rows; writing to a
-      // Deleted row throws.
-      foreach (DataRow row in table.Rows)
+      // Numbers follow the order of the row collection; Deleted rows, which cannot be written,
+      // get no number.
+      foreach (DataRow row in table.AsEnumerableWithoutDeleted())
         row[columnName] = counter++;
     }
 
