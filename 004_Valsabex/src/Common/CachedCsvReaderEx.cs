@@ -31,7 +31,8 @@ namespace Valsabex.Common
             m_Stream = stream;
             m_Base = new CachedCsvReader(stream, true);
             m_Base.SkipEmptyLines = true;
-            m_Headers = m_Base.GetFieldHeaders();
+            try { m_Headers = m_Base.GetFieldHeaders(); }
+            catch { stream.Dispose(); throw; }
         }
 
         public CachedCsvReaderEx(string pFileName, Encoding pEncoding, bool pHasHeaders, char pDelimeter)
@@ -41,7 +42,8 @@ namespace Valsabex.Common
             m_Stream = stream;
             m_Base = new CachedCsvReader(stream, pHasHeaders, pDelimeter);
             m_Base.SkipEmptyLines = true;
-            m_Headers = m_Base.GetFieldHeaders();
+            try { m_Headers = m_Base.GetFieldHeaders(); }
+            catch { stream.Dispose(); throw; }
         }
 
         public CachedCsvReaderEx(Stream fileStream, Encoding pEncoding, bool pHasHeaders, char pDelimeter)

@@ -276,8 +276,9 @@ namespace Valsabex.Common {
         public static bool ColumnRenameSafe(DataTable table, string destinationColName, Type columnType, params string[] sourceColumnNames) {
             if (!ColumnRenameSafe(table, destinationColName, sourceColumnNames)) {
                 ColumnAddSafe(table, destinationColName, columnType, true, null, null);
+                return false;
             }
-            return false;
+            return true;
         }
 
         private static bool ColumnRenameSafe(DataTable pTable, string pDestColName, params string[] pSourceColumnNames) {

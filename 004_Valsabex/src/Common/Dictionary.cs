@@ -63,7 +63,7 @@ namespace Valsabex.Common
             this.VisibleCols = joined.Trim(',');
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return this.FullName;
         }

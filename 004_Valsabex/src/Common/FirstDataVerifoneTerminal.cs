@@ -563,6 +563,7 @@ namespace Valsabex.Common
                 {
                     _socket.Disconnect(false);
                 }
+                _socket.Close();
                 _socket = null;
             }
         }

@@ -84,7 +84,8 @@ namespace Valsabex.Common
 
             WriteLog(MsgType.Info, $"ExitCode: {myProcess.ExitCode}");
 
-            return myProcess.ExitCode == 0;
+            using (myProcess)
+                return myProcess.ExitCode == 0;
         }
 
         /// <summary>

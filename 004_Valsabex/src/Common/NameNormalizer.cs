@@ -241,8 +241,8 @@ namespace Valsabex.Common
             list.Add(@"( )+(ZAW|ZAWIESINA)(,|\.|\s|$)",                         " ZAWIESINA ");
             list.Add(@"( )+(GEL|ZEL)(,|\.|\s|$)",                               " ZEL ");
             list.Add(@"( )+(SYR\.)",                                            " SYROP ");  
-            list.Add(@"( )+(BLISTER|BLIS.|BLIST.)",                             " BLISTRY ");  
-            list.Add(@"( )+(MULTI-)",                                           "MULTI"); // "Doppel Hertz System MULTI-Calcium z magnezem" -> "Doppel Hertz System MULTICalcium z magnezem"     
+            list.Add(@"( )+(BLISTER|BLIS\.|BLIST\.)",                             " BLISTRY ");  
+            list.Add(@"( )+(MULTI-)",                                           " MULTI"); // "Doppel Hertz System MULTI-Calcium z magnezem" -> "Doppel Hertz System MULTICalcium z magnezem"     
 
             foreach (string key in list.Keys)
             {
@@ -351,15 +351,15 @@ namespace Valsabex.Common
         /// </summary>
         private static string UpperSingleDigit(string pItemName)
         {
-            pItemName = pItemName.Replace(" 1 ", " 01 ");
-            pItemName = pItemName.Replace(" 2 ", " 02 ");
-            pItemName = pItemName.Replace(" 3 ", " 03 ");
-            pItemName = pItemName.Replace(" 4 ", " 04 ");
-            pItemName = pItemName.Replace(" 5 ", " 05 ");
-            pItemName = pItemName.Replace(" 6 ", " 06 ");
-            pItemName = pItemName.Replace(" 7 ", " 07 ");
-            pItemName = pItemName.Replace(" 8 ", " 08 ");
-            pItemName = pItemName.Replace(" 9 ", " 09 ");
+            pItemName = Regex.Replace(pItemName, "(?<= )1(?= )", "01");
+            pItemName = Regex.Replace(pItemName, "(?<= )2(?= )", "02");
+            pItemName = Regex.Replace(pItemName, "(?<= )3(?= )", "03");
+            pItemName = Regex.Replace(pItemName, "(?<= )4(?= )", "04");
+            pItemName = Regex.Replace(pItemName, "(?<= )5(?= )", "05");
+            pItemName = Regex.Replace(pItemName, "(?<= )6(?= )", "06");
+            pItemName = Regex.Replace(pItemName, "(?<= )7(?= )", "07");
+            pItemName = Regex.Replace(pItemName, "(?<= )8(?= )", "08");
+            pItemName = Regex.Replace(pItemName, "(?<= )9(?= )", "09");
             return pItemName;
         }
         #endregion

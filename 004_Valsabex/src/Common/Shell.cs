@@ -23,7 +23,7 @@ namespace Valsabex.Common
             int retVal = 0;
             try
             {
-                Process newProc = new Process();
+                using Process newProc = new Process();
                 newProc.StartInfo.FileName = pFilename;
                 newProc.StartInfo.Arguments = pArgs;
                 newProc.StartInfo.CreateNoWindow = true;

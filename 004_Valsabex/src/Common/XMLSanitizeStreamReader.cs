@@ -32,7 +32,7 @@ namespace Valsabex.Common
             var character = _internal.Read();
             // At end of stream, -1 cast to Char is not a valid XML char, so the explicit -1 check
             // is what ends the loop.
-            while (!XmlConvert.IsXmlChar((Char)character) && character != -1)
+            while (!XmlConvert.IsXmlChar((Char)character) && !Char.IsSurrogate((Char)character) && character != -1)
             {
                 character = _internal.Read();
             }
@@ -43,7 +43,7 @@ namespace Valsabex.Common
             // Peek consumes the invalid characters it skips, so a following Read returns the same
             // character Peek reported.
             var character = _internal.Peek();
-            while (!XmlConvert.IsXmlChar((Char)character) && character != -1)
+            while (!XmlConvert.IsXmlChar((Char)character) && !Char.IsSurrogate((Char)character) && character != -1)
             {
                 _internal.Read();
                 character = _internal.Peek();

@@ -94,7 +94,7 @@ namespace Valsabex.Common
             Stream outputStream = new MemoryStream();
             stream.Position = 0;
             // The result is left positioned at its end, so callers must rewind it before reading.
-            var gZStream = new GZipStream(stream, CompressionMode.Decompress);
+            using var gZStream = new GZipStream(stream, CompressionMode.Decompress, leaveOpen: true);
             gZStream.CopyTo(outputStream);
             return outputStream;
         }

@@ -89,9 +89,8 @@ namespace Valsabex.Sql
         {
             get
             {
-                // Casting 'now' to timestamp gives the full current timestamp, not only the time
-                // of day.
-                return "cast('now' as timestamp)";
+                // Casting 'now' to time gives the time of day.
+                return "cast('now' as time)";
             }
         }
 

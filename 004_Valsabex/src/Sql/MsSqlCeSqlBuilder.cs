@@ -161,7 +161,7 @@ namespace Valsabex.Sql
     /// </summary>
     public override string CurrentTime => CurrentDateTime + " - " + CurrentDate;
 
-    public string Exist => "EXIST";
+    public string Exist => "EXISTS";
 
     public override string FromNull => " ";
 

@@ -483,7 +483,7 @@ namespace Valsabex.Sql
 
     public override string CurrentTime => CurrentDateTime + " - " + CurrentDate;
 
-    public string Exist => "EXIST";
+    public string Exist => "EXISTS";
 
     public override string FromNull => " ";
 

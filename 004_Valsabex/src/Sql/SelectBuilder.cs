@@ -25,10 +25,9 @@ namespace Valsabex.Sql
     private readonly string m_Body = "";
 
     /// <summary>
-    /// Without 'override' this hides object.ToString, so a call through an object reference does
-    /// not return Sql.
+    /// Returns Sql, also through an object reference.
     /// </summary>
-    public string ToString()
+    public override string ToString()
     {
       return Sql;
     }

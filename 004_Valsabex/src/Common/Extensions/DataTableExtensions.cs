@@ -370,7 +370,7 @@ namespace Valsabex.Common.Extensions
                 // The stream is rewound before reading, so it must support seeking.
                 stream.Seek(0, SeekOrigin.Begin);
                 // The first line is the header; all columns are created as string columns.
-                dataTable = CreateTable(csvReader.ReadLine(), separator);
+                dataTable = CreateTable(csvReader.ReadLine() ?? "", separator);
                 while (!csvReader.EndOfStream)
                 {
                     string contents = csvReader.ReadLine();
