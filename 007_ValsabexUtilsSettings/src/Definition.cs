@@ -79,9 +79,9 @@ namespace Valsabex.Utils.Settings
 				{
 					var settingAttr = item2.GetCustomAttribute<SettingAttribute>();
 					var val = item2.GetValue(sectionValue);
-					// The value is read before any converter runs, so a null property value fails
-					// here even when a commit converter is set.
-					string valToCommit = val.ToString();
+					// The value is read before any converter runs; a null property value is saved
+					// as null unless a commit converter is set, which gets the null itself.
+					string valToCommit = val?.ToString();
 					if (!string.IsNullOrWhiteSpace(settingAttr.CommitConverter))
 						valToCommit = item.Key.PropertyType.GetMethod(settingAttr.CommitConverter).Invoke(sectionValue, new object[] { val }).ToString();
 					// The scope decides the key: General uses section and key only, Customer adds
@@ -164,7 +164,7 @@ namespace Valsabex.Utils.Settings
 				{
 					var settingAttr = item2.GetCustomAttribute<SettingAttribute>();
 					var val = item2.GetValue(sectionValue);
-					string valStr = val.ToString();
+					string valStr = val?.ToString();
 					if (!string.IsNullOrWhiteSpace(settingAttr.ExportConverter))
 						valStr = item.Key.PropertyType.GetMethod(settingAttr.ExportConverter).Invoke(sectionValue, new object[] {val }).ToString();
 					table.Rows.Add(

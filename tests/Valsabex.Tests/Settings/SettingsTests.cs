@@ -130,6 +130,28 @@ namespace Valsabex.Tests.Settings
             }, myTable.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
+        [Fact]
+        public void Settings_NullValue_IsCommittedAndExported_WithTheOtherSettings()
+        {
+            // Name has no default, so with nothing saved it is restored as null
+            var myManager = new SettingsTestManager();
+            var mySettings = new SettingsTestSettings(Section.General, myManager, TestUser);
+            Assert.Null(mySettings.Main.Name);
+
+            mySettings.Commit();
+            DataTable myTable = mySettings.Export();
+
+            Assert.Equal(new Dictionary<string, string>
+            {
+                ["Main|Count"] = "5",
+                [$"Main|{C}|Color"] = "Red",
+                [$"Main|{C}|{U}|Name"] = null,
+                ["Main|Tags"] = "",
+            }, myManager.Values);
+            Assert.Equal(new[] { "Main|Color|Red|", "Main|Count|5|count", "Main|Name||", "Main|Tags|0 tags|" },
+                myTable.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
+        }
+
         [Theory]
         [InlineData(Section.All, "Fmd,Main")]
         [InlineData(Section.Fmd | Section.Epruf, "Fmd")]
