@@ -355,9 +355,8 @@ namespace Valsabex.DataUtil
         }
         public void Save(DataTable table, bool optimisticConcurrencyChecksEnabled = true)
         {
-            // table.DataSet is passed straight through, so the table must already belong to a
-            // DataSet. The detached case is handled only by SaveOffline(DataTable, bool).
-            SaveOffline(table.DataSet, table.TableName, optimisticConcurrencyChecksEnabled);
+            // SaveOffline(DataTable, bool) also takes a table that belongs to no DataSet.
+            SaveOffline(table, optimisticConcurrencyChecksEnabled);
         }
         public void Load(DataSet pDs, string pTableName, string pWhere)
         {
