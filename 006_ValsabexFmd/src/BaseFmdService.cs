@@ -343,14 +343,14 @@ namespace Valsabex.Fmd
         /// <summary>
         /// Creates the request undo bulk data.
         /// </summary>
-        /// <param name="trxId">The TRX identifier.</param>
+        /// <param name="lot">The lot.</param>
         /// <param name="refClientTrxId">The reference client TRX identifier.</param>
         /// <param name="serials">The serials.</param>
         /// <param name="expiry">The expiry.</param>
         /// <param name="gtin">The gtin.</param>
         /// <param name="schemeType">Type of the scheme.</param>
         /// <returns></returns>
-        protected FmdBulk.RequestUndoBulkData_Type CreateRequestUndoBulkData(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType)
+        protected FmdBulk.RequestUndoBulkData_Type CreateRequestUndoBulkData(string lot, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType)
         {
             // Packs are built in the same order as serials. The same rules apply to an empty, null
             // or duplicated list.
@@ -364,7 +364,7 @@ namespace Valsabex.Fmd
                 Packs = requestPacks.ToArray(),
                 Product = new FmdBulk.RequestProduct_Type()
                 {
-                    Batch = new FmdBulk.BaseBatch_Type() { ExpDate = expiry, Id = trxId },
+                    Batch = new FmdBulk.BaseBatch_Type() { ExpDate = expiry, Id = lot },
                     ProductCode = new FmdBulk.ProductIdentifier_Type() { scheme = schemeType, Value = gtin }
                 },
                 RefClientTrxId = refClientTrxId

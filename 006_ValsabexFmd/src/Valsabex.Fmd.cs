@@ -235,8 +235,8 @@ namespace Valsabex.Fmd {
             return client.G185BulkStolen(request);
         }
 
-        public FmdBulk.G127Response G127_BulkUndoDispensePacks(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
-            // A bulk undo takes no lot, so the guard checks only the serial list, GTIN and expiry.
+        public FmdBulk.G127Response G127_BulkUndoDispensePacks(string trxId, string refClientTrxId, string lot, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
+            // The guard checks only the serial list, GTIN and expiry; the lot is sent as given.
             if (serials == null || serials.Count == 0 || string.IsNullOrWhiteSpace(gtin) || string.IsNullOrWhiteSpace(expiry))
                 throw new System.Exception("Uszkodzony kod - brak przynajmniej jedenego z wymaganych elementów");
 
@@ -244,14 +244,14 @@ namespace Valsabex.Fmd {
 
             var request = new FmdBulk.G127Request();
             request.Header = (FmdBulk.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdBulk", trxId);
-            // Unlike the single-pack undo, trxId is passed into the body as well, next to
-            // refClientTrxId.
-            request.Body = CreateRequestUndoBulkData(trxId, refClientTrxId, serials, expiry, gtin, schemeType);
+            // As in the single-pack undo, the lot names the batch in the body, next to
+            // refClientTrxId, while trxId identifies this undo request in the header.
+            request.Body = CreateRequestUndoBulkData(lot, refClientTrxId, serials, expiry, gtin, schemeType);
 
             return client.G127BulkUndoDispense(request);
         }
 
-        public FmdBulk.G147Response G147_BulkUndoExportPacksToNonEU(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
+        public FmdBulk.G147Response G147_BulkUndoExportPacksToNonEU(string trxId, string refClientTrxId, string lot, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
             if (serials == null || serials.Count == 0 || string.IsNullOrWhiteSpace(gtin) || string.IsNullOrWhiteSpace(expiry))
                 throw new System.Exception("Uszkodzony kod - brak przynajmniej jedenego z wymaganych elementów");
 
@@ -259,12 +259,12 @@ namespace Valsabex.Fmd {
 
             var request = new FmdBulk.G147Request();
             request.Header = (FmdBulk.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdBulk", trxId);
-            request.Body = CreateRequestUndoBulkData(trxId, refClientTrxId, serials, expiry, gtin, schemeType);
+            request.Body = CreateRequestUndoBulkData(lot, refClientTrxId, serials, expiry, gtin, schemeType);
 
             return client.G147BulkUndoExport(request);
         }
 
-        public FmdBulk.G157Response G157_BulkUndoSamplePacks(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
+        public FmdBulk.G157Response G157_BulkUndoSamplePacks(string trxId, string refClientTrxId, string lot, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
             if (serials == null || serials.Count == 0 || string.IsNullOrWhiteSpace(gtin) || string.IsNullOrWhiteSpace(expiry))
                 throw new System.Exception("Uszkodzony kod - brak przynajmniej jedenego z wymaganych elementów");
 
@@ -272,12 +272,12 @@ namespace Valsabex.Fmd {
 
             var request = new FmdBulk.G157Request();
             request.Header = (FmdBulk.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdBulk", trxId);
-            request.Body = CreateRequestUndoBulkData(trxId, refClientTrxId, serials, expiry, gtin, schemeType);
+            request.Body = CreateRequestUndoBulkData(lot, refClientTrxId, serials, expiry, gtin, schemeType);
 
             return client.G157BulkUndoSample(request);
         }
 
-        public FmdBulk.G167Response G167_BulkUndoFreeSamplePacks(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
+        public FmdBulk.G167Response G167_BulkUndoFreeSamplePacks(string trxId, string refClientTrxId, string lot, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
             if (serials == null || serials.Count == 0 || string.IsNullOrWhiteSpace(gtin) || string.IsNullOrWhiteSpace(expiry))
                 throw new System.Exception("Uszkodzony kod - brak przynajmniej jedenego z wymaganych elementów");
 
@@ -285,12 +285,12 @@ namespace Valsabex.Fmd {
 
             var request = new FmdBulk.G167Request();
             request.Header = (FmdBulk.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdBulk", trxId);
-            request.Body = CreateRequestUndoBulkData(trxId, refClientTrxId, serials, expiry, gtin, schemeType);
+            request.Body = CreateRequestUndoBulkData(lot, refClientTrxId, serials, expiry, gtin, schemeType);
 
             return client.G167BulkUndoFreeSample(request);
         }
 
-        public FmdBulk.G177Response G177_BulkUndoLockPacks(string trxId, string refClientTrxId, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
+        public FmdBulk.G177Response G177_BulkUndoLockPacks(string trxId, string refClientTrxId, string lot, List<string> serials, string expiry, string gtin, FmdBulk.CatalogProductSchema_Type schemeType) {
             if (serials == null || serials.Count == 0 || string.IsNullOrWhiteSpace(gtin) || string.IsNullOrWhiteSpace(expiry))
                 throw new System.Exception("Uszkodzony kod - brak przynajmniej jedenego z wymaganych elementów");
 
@@ -298,7 +298,7 @@ namespace Valsabex.Fmd {
 
             var request = new FmdBulk.G177Request();
             request.Header = (FmdBulk.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdBulk", trxId);
-            request.Body = CreateRequestUndoBulkData(trxId, refClientTrxId, serials, expiry, gtin, schemeType);
+            request.Body = CreateRequestUndoBulkData(lot, refClientTrxId, serials, expiry, gtin, schemeType);
 
             return client.G177BulkUndoLock(request);
         }
