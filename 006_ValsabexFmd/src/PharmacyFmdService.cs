@@ -37,9 +37,17 @@ namespace Valsabex.Fmd
                 TrxList = listTrxItems.ToArray()
             };
 
-            FmdMixedBulk.G195Response G195Response = service.G195SubmitBulkTransaction(g195Request);
-
-            return G195Response;
+            try
+            {
+                FmdMixedBulk.G195Response G195Response = service.G195SubmitBulkTransaction(g195Request);
+                service.Close();
+                return G195Response;
+            }
+            catch
+            {
+                service.Abort();
+                throw;
+            }
         }
 
         /// <summary>
@@ -61,9 +69,17 @@ namespace Valsabex.Fmd
             {
                 RefNMVSTrxId = trxIdToCheck
             };
-            FmdMixedBulk.G196Response g196Response = service.G196RequestBulkTransactionResult(g196Request);
-
-            return g196Response;
+            try
+            {
+                FmdMixedBulk.G196Response g196Response = service.G196RequestBulkTransactionResult(g196Request);
+                service.Close();
+                return g196Response;
+            }
+            catch
+            {
+                service.Abort();
+                throw;
+            }
         }
 
 
