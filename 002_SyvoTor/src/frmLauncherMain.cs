@@ -217,7 +217,8 @@ namespace SyvoTor
                 string myFileName = pFileName;
                 if (e.Error != null)
                 {
-                    throw e.Error;
+                    Invoke(new StringDlg(Error), String.Format("Download exception {0}: {1}\n{2}", myFileName, e.Error.Message, e.Error.StackTrace));
+                    return;
                 }
 
                 bool isDownloadFinished;
@@ -230,8 +231,7 @@ namespace SyvoTor
                 if (isDownloadFinished)
                 {
                     m_Log.WriteLog("SETUP staženo, spouštím");
-                    LaunchSetup();
-                    Invoke(new EmptyDlg(Close));
+                    Invoke(LaunchSetup() ? new EmptyDlg(Close) : new EmptyDlg(InstallFailed));
                 }
             };
         }

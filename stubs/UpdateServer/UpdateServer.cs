@@ -1,6 +1,7 @@
 // Zástupce (stubs/) aktualizačního serveru launcheru SyvoTor: UpdateServer <port> <složka vydání> <Setup|Copy>.
-// Na 127.0.0.1:<port>/config vrací konfiguraci verzí spočtenou ze souborů ve složce (nejvyšší verze souboru,
-// adresy a MD5 všech souborů, typ setupu z příkazové řádky), soubory podává na /files/<jméno>.
+// Na 127.0.0.1:<port>/config vrací konfiguraci verzí spočtenou při startu ze souborů ve složce (nejvyšší verze souboru,
+// adresy a MD5 všech souborů, typ setupu z příkazové řádky), soubory podává na /files/<jméno>
+// ve stavu z okamžiku dotazu.
 // Každý dotaz vypíše na výstup i s ticketem z hlavičky a z dotazu.
 using System;
 using System.IO;
@@ -15,6 +16,7 @@ static class UpdateServer
     static void Main(string[] pArgs)
     {
         string myPrefix = "http://127.0.0.1:" + pArgs[0] + "/";
+        string myConfig = VersionConfig(myPrefix + "files/", pArgs[1], pArgs[2]);
         HttpListener myListener = new HttpListener();
         myListener.Prefixes.Add(myPrefix);
         myListener.Start();
@@ -27,7 +29,7 @@ static class UpdateServer
             string myFile = Path.Combine(pArgs[1], Path.GetFileName(myRequest.Url.AbsolutePath));
             byte[] myBody = new byte[0];
             if (myRequest.Url.AbsolutePath == "/config")
-                myBody = Encoding.UTF8.GetBytes(VersionConfig(myPrefix + "files/", pArgs[1], pArgs[2]));
+                myBody = Encoding.UTF8.GetBytes(myConfig);
             else if (myRequest.Url.AbsolutePath.StartsWith("/files/") && File.Exists(myFile))
                 myBody = File.ReadAllBytes(myFile);
             else

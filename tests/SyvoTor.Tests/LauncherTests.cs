@@ -138,6 +138,21 @@ namespace SyvoTor.Tests
             Assert.False(File.Exists(Downloaded("Program.exe")));
         }
 
+        /// <summary>Soubor vydání po startu serveru zmizí (stažení skončí 404) nebo se změní (nesedí MD5 z konfigurace).</summary>
+        [Theory]
+        [InlineData(null, "LOG_ERROR Download exception")]
+        [InlineData("changed data", "LOG_ERROR The update is unsuccessful")]
+        public void CopyUpdate_ReleaseChangedAfterConfig_ShowsError_DoesNotStartProgram(string pNewData, string pError)
+        {
+            File.WriteAllText(Release("data.txt"), "new data");
+            Serve("1.0.0.0", "Program.exe", "Copy");
+            if (pNewData == null) File.Delete(Release("data.txt")); else File.WriteAllText(Release("data.txt"), pNewData);
+            RunLauncher("a", false);
+            WaitFor(() => Log.Contains(pError), "the error");
+            Assert.Equal("1.0.0.0", FileVersionInfo.GetVersionInfo(Launcher("Program.exe")).FileVersion);
+            Assert.Empty(ArgsOf(Launcher("Program.exe")));
+        }
+
         [Fact]
         public void SetupUpdate_RunsSetup_ReusesGoodDownload_RedownloadsBadOne()
         {
