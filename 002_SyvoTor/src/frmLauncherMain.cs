@@ -302,12 +302,20 @@ namespace SyvoTor
                     if (isDstFileExists)
                     {
                         myTemp = String.Format("{0}._bak", pDstFile);
+                        File.Delete(myTemp);    // záloha, kterou minule nešlo smazat
                         File.Move(pDstFile, myTemp);
                     }
                     File.Move(pSrcFile, pDstFile);
                     if (isDstFileExists)
                     {
-                        File.Delete(myTemp);
+                        try
+                        {
+                            File.Delete(myTemp);
+                        }
+                        catch (Exception eIg)
+                        {
+                            // soubor je přesunutý, zálohu smaže příští aktualizace
+                        }
                     }
                     pTryCount = 0;
                 }

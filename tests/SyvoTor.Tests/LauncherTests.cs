@@ -123,9 +123,13 @@ namespace SyvoTor.Tests
             Assert.Equal(0, FileRequests);
         }
 
-        [Fact]
-        public void CopyUpdate_DownloadsChecksAndMovesFiles_StartsUpdatedProgram()
+        /// <summary>pOldBackup: záloha Program.exe._bak, kterou dřívější aktualizace nesmazala.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CopyUpdate_DownloadsChecksAndMovesFiles_StartsUpdatedProgram(bool pOldBackup)
         {
+            if (pOldBackup) File.WriteAllText(Launcher("Program.exe._bak"), "left by an earlier update");
             File.WriteAllText(Release("data.txt"), "new data");
             Serve("1.0.0.0", "Program.exe", "Copy");
             RunLauncher("a");
