@@ -78,7 +78,7 @@ namespace SyvoTor
 				Add (pKey, pValue);
 		}
 
-		public string ToString ()
+		public override string ToString ()
 		{
 			List<string> myPairs = new List<string> ();
 			foreach (string myKey in Keys)

@@ -172,6 +172,10 @@ namespace SyvoTor
             {
                 AsyncDownload(myKVP.Key).ContinueWith((myTask) =>
                 {
+                    if (myTask.IsFaulted)
+                    {
+                        Invoke(new StringDlg(Error), String.Format("Download exception {0}: {1}\n{2}", myKVP.Key, myTask.Exception.InnerException.Message, myTask.Exception.InnerException.StackTrace));
+                    }
                 });
             }
         }
@@ -260,7 +264,10 @@ namespace SyvoTor
                 else if (m_UpdateInfo.SetupType == UpdateInfo.UpdateType.Copy)
                 {
                     m_Log.WriteLog("Spouštím setup");
-                    LaunchCopyType();
+                    if (!LaunchCopyType())
+                    {
+                        return false;
+                    }
                 }
                 retVal = true;
                 m_Log.WriteLog("Update spuštěn");
@@ -281,17 +288,19 @@ namespace SyvoTor
             Process.Start(new ProcessStartInfo(m_UpdateInfo.LocalSetupFilePath) { Arguments = String.Format("/SILENT /NOCANCEL /NOICONS /LAUNCHERCHECKFROM=\"{0}\"", DateTime.Now) });
         }
 
-        private void LaunchCopyType()
+        private bool LaunchCopyType()
         {
+            bool isMoved = true;
             foreach (KeyValuePair<string, UpdateInfo.ItemInfo> myKVP in m_UpdateInfo.FullPathInfo)
             {
                 string targetPath = Path.Combine(Application.StartupPath, Path.GetFileName(myKVP.Key));
                 string sourcePath = Path.Combine(m_UpdateInfo.SetupDownloadPath, Path.GetFileName(myKVP.Key));
-                MoveFile(sourcePath, targetPath, 5);
+                isMoved &= MoveFile(sourcePath, targetPath, 5);
             }
+            return isMoved;
         }
 
-        private void MoveFile(string pSrcFile, string pDstFile, int pTryCount)
+        private bool MoveFile(string pSrcFile, string pDstFile, int pTryCount)
         {
             do
             {
@@ -337,12 +346,14 @@ namespace SyvoTor
                     if (pTryCount == 0)
                     {
                         m_Log.WriteLog(String.Format("Unable to copy {0}", pSrcFile));
+                        return false;
                     }
                     // počkat 
                     Thread.Sleep(2000);
                 }
             }
             while (pTryCount > 0);
+            return true;
         }
 
         private void SetProgress(string myText)
