@@ -123,9 +123,13 @@ namespace SyvoTor.Tests
             Assert.Equal(0, FileRequests);
         }
 
-        [Fact]
-        public void CopyUpdate_DownloadsChecksAndMovesFiles_StartsUpdatedProgram()
+        /// <summary>pOldBackup: záloha Program.exe._bak, kterou dřívější aktualizace nesmazala.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CopyUpdate_DownloadsChecksAndMovesFiles_StartsUpdatedProgram(bool pOldBackup)
         {
+            if (pOldBackup) File.WriteAllText(Launcher("Program.exe._bak"), "left by an earlier update");
             File.WriteAllText(Release("data.txt"), "new data");
             Serve("1.0.0.0", "Program.exe", "Copy");
             RunLauncher("a");
@@ -136,6 +140,21 @@ namespace SyvoTor.Tests
             Assert.Equal(2, FileRequests);
             Assert.Empty(Directory.GetFiles(Launcher(""), "*._bak"));
             Assert.False(File.Exists(Downloaded("Program.exe")));
+        }
+
+        /// <summary>Soubor vydání po startu serveru zmizí (stažení skončí 404) nebo se změní (nesedí MD5 z konfigurace).</summary>
+        [Theory]
+        [InlineData(null, "LOG_ERROR Download exception")]
+        [InlineData("changed data", "LOG_ERROR The update is unsuccessful")]
+        public void CopyUpdate_ReleaseChangedAfterConfig_ShowsError_DoesNotStartProgram(string pNewData, string pError)
+        {
+            File.WriteAllText(Release("data.txt"), "new data");
+            Serve("1.0.0.0", "Program.exe", "Copy");
+            if (pNewData == null) File.Delete(Release("data.txt")); else File.WriteAllText(Release("data.txt"), pNewData);
+            RunLauncher("a", false);
+            WaitFor(() => Log.Contains(pError), "the error");
+            Assert.Equal("1.0.0.0", FileVersionInfo.GetVersionInfo(Launcher("Program.exe")).FileVersion);
+            Assert.Empty(ArgsOf(Launcher("Program.exe")));
         }
 
         [Fact]
