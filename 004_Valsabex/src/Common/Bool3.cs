@@ -30,11 +30,11 @@ namespace Valsabex.Common
 
       public static bool operator ==(Bool3 a, Bool3 b)
       {
-         return a.IntValue == b.IntValue;
+         return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && !ReferenceEquals(b, null) && a.IntValue == b.IntValue);
       }
       public static bool operator !=(Bool3 a, Bool3 b)
       {
-         return !(a.IntValue == b.IntValue);
+         return !(a == b);
       }
 
       public static bool operator >(Bool3 a, Bool3 b)

@@ -55,6 +55,10 @@ namespace Valsabex.Tests.CommonUtils
             Assert.False(Bool3.True.Equals(null));
             Assert.False(Bool3.True.Equals(true));
             Assert.True(Bool3.False != Bool3.None);
+            Bool3 myUnset = null;
+            Assert.True(myUnset == null);
+            Assert.False(Bool3.True == myUnset);
+            Assert.True(myUnset != Bool3.None);
         }
 
         [Theory]
