@@ -27,8 +27,6 @@ namespace SyvoTor
 
 		public StringDic (string pFormattedString, char pPairItemSep, char pKeyValueSep)
 		{
-			PairItemSep = DefaultPairItemSep;
-			KeyValueSep = DefaultKeyValueSep;
 			PairItemSep = pPairItemSep;
 			KeyValueSep = pKeyValueSep;
 			AddRange (pFormattedString);
@@ -99,11 +97,11 @@ namespace SyvoTor
 
 		public void ExportToDataTable(DataTable pDstTable, string pKeyColumnName, string pValueColumnName)
 		{
-			foreach (string myIItemKey in Keys)
+			foreach (string myItemKey in Keys)
 			{
 				DataRow myRow = pDstTable.NewRow();
-				myRow[pKeyColumnName] = myIItemKey;
-				myRow[pValueColumnName] = this[myIItemKey];
+				myRow[pKeyColumnName] = myItemKey;
+				myRow[pValueColumnName] = this[myItemKey];
 				pDstTable.Rows.Add(myRow);
 			}
 		}

@@ -218,10 +218,9 @@ namespace SyvoTor
         {
             return delegate(object sender, AsyncCompletedEventArgs e)
             {
-                string myFileName = pFileName;
                 if (e.Error != null)
                 {
-                    Invoke(new StringDlg(Error), String.Format("Download exception {0}: {1}\n{2}", myFileName, e.Error.Message, e.Error.StackTrace));
+                    Invoke(new StringDlg(Error), String.Format("Download exception {0}: {1}\n{2}", pFileName, e.Error.Message, e.Error.StackTrace));
                     return;
                 }
 
@@ -229,7 +228,7 @@ namespace SyvoTor
                 // stažení souborů končí v různých vláknech: setup spustí jen to, které dokončí poslední soubor
                 lock (m_UpdateInfo)
                 {
-                    m_UpdateInfo.FullPathInfo[myFileName].IsDownloaded = true;
+                    m_UpdateInfo.FullPathInfo[pFileName].IsDownloaded = true;
                     isDownloadFinished = IsDownloadFinished();
                 }
                 if (isDownloadFinished)
@@ -356,15 +355,15 @@ namespace SyvoTor
             return true;
         }
 
-        private void SetProgress(string myText)
+        private void SetProgress(string pText)
         {
             if (InvokeRequired)
             {
-                Invoke(new ProgressDlg(SetProgress), myText);
+                Invoke(new ProgressDlg(SetProgress), pText);
                 return;
             }
 
-            lblInfo.Text = myText;
+            lblInfo.Text = pText;
         }
     }
 }
