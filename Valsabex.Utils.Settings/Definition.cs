@@ -12,7 +12,7 @@ namespace Valsabex.Utils.Settings
 	/// Marks a property of a section class as one stored setting; only properties carrying this
 	/// attribute are loaded, saved or exported.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Property)]
 	public class SettingAttribute : Attribute
 	{
 		public string Key { get; set; }
@@ -75,10 +75,10 @@ namespace Valsabex.Utils.Settings
 				var sectionAttr = Attribute.GetCustomAttribute(item.Key, typeof(SettingsSectionAttribute)) as SettingsSectionAttribute;
 				string sectionName = sectionAttr.Name;
 				object sectionValue = item.Key.GetValue(this);
-				foreach (var item2 in item.Value)
+				foreach (var settingProp in item.Value)
 				{
-					var settingAttr = item2.GetCustomAttribute<SettingAttribute>();
-					var val = item2.GetValue(sectionValue);
+					var settingAttr = settingProp.GetCustomAttribute<SettingAttribute>();
+					var val = settingProp.GetValue(sectionValue);
 					// The value is read before any converter runs; a null property value is saved
 					// as null unless a commit converter is set, which gets the null itself.
 					string valToCommit = val?.ToString();
@@ -108,9 +108,9 @@ namespace Valsabex.Utils.Settings
 				var sectionAttr = Attribute.GetCustomAttribute(item.Key, typeof(SettingsSectionAttribute)) as SettingsSectionAttribute;
 				string sectionName = sectionAttr.Name;
 				object sectionValue = item.Key.GetValue(this);
-				foreach (var item2 in item.Value)
+				foreach (var settingProp in item.Value)
 				{
-					var settingAttr = item2.GetCustomAttribute<SettingAttribute>();
+					var settingAttr = settingProp.GetCustomAttribute<SettingAttribute>();
 					string val = "";
 					switch (settingAttr.Type)
 					{
@@ -129,21 +129,21 @@ namespace Valsabex.Utils.Settings
 					if (!string.IsNullOrWhiteSpace(settingAttr.RestoreConverter))
 					{
 						var method = item.Key.PropertyType.GetMethod(settingAttr.RestoreConverter);
-						item2.SetValue(sectionValue, method.Invoke(sectionValue, new object[] { val }));
+						settingProp.SetValue(sectionValue, method.Invoke(sectionValue, new object[] { val }));
 					}
 					else
 					{
 						MethodInfo method;
 						// Enum properties use a generic enum parser; all other types use a generic
 						// type converter, and both get the default value too.
-						if (item2.PropertyType.IsEnum)
+						if (settingProp.PropertyType.IsEnum)
 							method = typeof(gm).GetMethod("cEnumNull");
 						else
 							method = typeof(ConvertEx).GetMethod("ToTypeNull");
 						// The generic method is closed over the property's own type, so the result
 						// can be assigned straight to the property.
-						method = method.MakeGenericMethod(new Type[] { item2.PropertyType });
-						item2.SetValue(sectionValue, method.Invoke(null, new object[] { val, settingAttr.DefaultValue }));
+						method = method.MakeGenericMethod(new Type[] { settingProp.PropertyType });
+						settingProp.SetValue(sectionValue, method.Invoke(null, new object[] { val, settingAttr.DefaultValue }));
 					}
 				}
 			}
@@ -160,10 +160,10 @@ namespace Valsabex.Utils.Settings
 				var sectionAttr = Attribute.GetCustomAttribute(item.Key, typeof(SettingsSectionAttribute)) as SettingsSectionAttribute;
 				string sectionName = sectionAttr.Name;
 				object sectionValue = item.Key.GetValue(this);
-				foreach (var item2 in item.Value)
+				foreach (var settingProp in item.Value)
 				{
-					var settingAttr = item2.GetCustomAttribute<SettingAttribute>();
-					var val = item2.GetValue(sectionValue);
+					var settingAttr = settingProp.GetCustomAttribute<SettingAttribute>();
+					var val = settingProp.GetValue(sectionValue);
 					string valStr = val?.ToString();
 					if (!string.IsNullOrWhiteSpace(settingAttr.ExportConverter))
 						valStr = item.Key.PropertyType.GetMethod(settingAttr.ExportConverter).Invoke(sectionValue, new object[] {val }).ToString();
