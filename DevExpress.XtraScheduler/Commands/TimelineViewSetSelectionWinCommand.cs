@@ -305,8 +305,8 @@ namespace DevExpress.XtraScheduler.Commands {
 			if (manager == null)
 				return false;
 			int currentScrollOffset = manager.ResourceScrollOffset;
-			int newScrollOffset = manager.CalcExactlyMaxResourceScrollOffset();
-			return currentScrollOffset < newScrollOffset;
+			int maxScrollOffset = manager.CalcExactlyMaxResourceScrollOffset();
+			return currentScrollOffset < maxScrollOffset;
 		}
 	}
 	#endregion
@@ -325,10 +325,10 @@ namespace DevExpress.XtraScheduler.Commands {
 				return;
 			control.BeginUpdate();
 			try {
-				double exctactlyFirstVisibleIndex = manager.CalcExactlyFirstVisibleIndex();
+				double exactlyFirstVisibleIndex = manager.CalcExactlyFirstVisibleIndex();
 				// Floor + 1 steps to the next row boundary: from 2.4 it goes to 3, and from 2.0 it
 				// also goes to 3.
-				FirstResourceIndex = (int)Math.Floor(exctactlyFirstVisibleIndex) + 1; 
+				FirstResourceIndex = (int)Math.Floor(exactlyFirstVisibleIndex) + 1; 
 				control.ApplyChanges(SchedulerControlChangeType.NavigatorResourceScrolling | SchedulerControlChangeType.ResourceScrolling);
 			}
 			finally {
@@ -365,10 +365,10 @@ namespace DevExpress.XtraScheduler.Commands {
 				return;
 			control.BeginUpdate();
 			try {
-				double exctactlyFirstVisibleIndex = manager.CalcExactlyFirstVisibleIndex();
+				double exactlyFirstVisibleIndex = manager.CalcExactlyFirstVisibleIndex();
 				// Ceiling - 1 steps back to the previous row boundary: from 2.4 it goes to 2, and
 				// from 2.0 it goes to 1.
-				int newFirstResourceIndex = (int)Math.Ceiling(exctactlyFirstVisibleIndex) - 1;
+				int newFirstResourceIndex = (int)Math.Ceiling(exactlyFirstVisibleIndex) - 1;
 				// If the index is unchanged, setting it fires no change. In that case the manager
 				// is snapped to the row boundary directly, so a partly scrolled row still aligns.
 				if (FirstResourceIndex == newFirstResourceIndex) {
