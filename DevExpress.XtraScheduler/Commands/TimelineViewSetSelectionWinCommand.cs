@@ -11,7 +11,6 @@ namespace DevExpress.XtraScheduler.Commands {
 		}
 		protected internal override bool ShouldChangeDate(TimeInterval interval) {
 			InnerSchedulerViewBase view = InnerControl.ActiveView;
-			InnerTimelineView timelineView = view as InnerTimelineView;
 			TimeIntervalCollection visibleIntervals = view.InnerVisibleIntervals;
 			if (visibleIntervals.Contains(new TimeInterval(interval.Start, TimeSpan.Zero)))
 				return false;

@@ -135,8 +135,7 @@ namespace DevExpress.XtraScheduler.Drawing {
 		}
 		#region Utils
 		Rectangle CheckMinSize(Rectangle client, Size minSize) {
-			Size size = new Size(Math.Max(client.Size.Width, minSize.Width), Math.Max(client.Size.Height, minSize.Height));
-			client.Size = size;
+			client.Size = new Size(Math.Max(client.Size.Width, minSize.Width), Math.Max(client.Size.Height, minSize.Height));
 			return client;
 		}
 		#endregion

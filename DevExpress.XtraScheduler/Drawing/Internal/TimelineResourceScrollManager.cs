@@ -100,8 +100,7 @@ namespace DevExpress.XtraScheduler.Drawing.Internal {
 			this.ViewPortBounds = GetViewInfo().CalculateResourceScrollAreaBounds();
 		}
 		public ScrollContainerModifier ApplyScrollModifier(GraphicsCache cache) {
-			ScrollContainerModifier result = new ScrollContainerModifier(cache, ScrollMatrix, ViewPortBounds);
-			return result;
+			return new ScrollContainerModifier(cache, ScrollMatrix, ViewPortBounds);
 		}
 		public void EndResourceScroll() {
 			Clipper?.Dispose();
