@@ -36,8 +36,7 @@ namespace Valsabex.Sql
     /// </summary>
     public override string GetDeleteSQL(DataTable pDstTable, BscSqlParameterCollection pParams)
     {
-      var result = "DELETE FROM " + QuotedName(pDstTable.TableName) + "\n ";
-      return result;
+      return "DELETE FROM " + QuotedName(pDstTable.TableName) + "\n ";
     }
 
     public string GetInsertOnlyNewSql(DataTable pDstTable, BscSqlParameterCollection pParams)
@@ -66,9 +65,8 @@ namespace Valsabex.Sql
         return "";
       // Example: columns A and B with values 1 and 'x' give "INSERT INTO [T] ([A], [B])\n SELECT
       // 1, 'x'".
-      string result = "INSERT INTO " + QuotedName(destinationTable.TableName) + @" (" + BscConvert.ArrayListToString(names, ", ") + ")\n" +
+      return "INSERT INTO " + QuotedName(destinationTable.TableName) + @" (" + BscConvert.ArrayListToString(names, ", ") + ")\n" +
                       @" SELECT " + BscConvert.ArrayListToString(values, ", ");
-      return result;
     }
 
     public string GetInsertUpdateSql(DataTable destinationTable, BscSqlParameterCollection parameters, DataRow rowToFill)
@@ -93,9 +91,8 @@ namespace Valsabex.Sql
       if (parameters.GetCount(BscDbCommandType.Insert) == 0)
         insertSql = "SELECT 1";
 
-      string result = "IF EXISTS(SELECT * FROM " + QuotedName(destinationTable.TableName) + whereSql + ") \nBEGIN\n " + updateSql + " \nEND ELSE BEGIN\n " +
+      return "IF EXISTS(SELECT * FROM " + QuotedName(destinationTable.TableName) + whereSql + ") \nBEGIN\n " + updateSql + " \nEND ELSE BEGIN\n " +
         insertSql + " \n END ";
-      return result;
     }
 
     /// <summary>
@@ -114,9 +111,8 @@ namespace Valsabex.Sql
       if (convertedParams.GetCount(BscDbCommandType.Insert) == 0)
         insertSql = "SELECT 1";
 
-      string result = "IF EXISTS(SELECT * FROM " + QuotedName(destinationTable.TableName) + whereSql + ") \nBEGIN\n " + updateSql + " \nEND ELSE BEGIN\n " +
+      return "IF EXISTS(SELECT * FROM " + QuotedName(destinationTable.TableName) + whereSql + ") \nBEGIN\n " + updateSql + " \nEND ELSE BEGIN\n " +
         insertSql + " \n END ";
-      return result;
     }
 
     public override string GetSeqNextVal(string pSeqName)
@@ -167,8 +163,8 @@ namespace Valsabex.Sql
     {
       string result = "CREATE TABLE {0}\n(\n{1}\n)";
       var columns = new List<string>();
-      foreach (DataColumn columnen in pTable.Columns)
-        columns.Add(GetSqlColumn(columnen));
+      foreach (DataColumn column in pTable.Columns)
+        columns.Add(GetSqlColumn(column));
       // The PRIMARY KEY constraint is added only when the DataTable defines a key.
       if (pTable.PrimaryKey.Length > 0)
         columns.Add("PRIMARY KEY (" + GetSqlColumnList(pTable.PrimaryKey, null) + ")");
@@ -312,10 +308,10 @@ namespace Valsabex.Sql
     public string GetSqlWhere(DataRow pRow)
     {
       Data.CheckPrimaryKey(pRow.Table);
-      ArrayList column = new ArrayList();
-      foreach (DataColumn columnen in pRow.Table.PrimaryKey)
-        column.Add(GetSqlColumnValuePair(pRow, columnen.ColumnName));
-      return BscConvert.ArrayListToString(column, " AND ");
+      ArrayList conditions = new ArrayList();
+      foreach (DataColumn column in pRow.Table.PrimaryKey)
+        conditions.Add(GetSqlColumnValuePair(pRow, column.ColumnName));
+      return BscConvert.ArrayListToString(conditions, " AND ");
     }
 
     public override string GetUpdateSQL(DataTable destinationTable, BscSqlParameterCollection parameters)
@@ -407,10 +403,9 @@ namespace Valsabex.Sql
 
     public string SqlFillValue(string pSql, string pParamName, DataRow pRow, DataColumn pCol)
     {
-      var result = pSql;
       var newValue = GetSqlValue(pRow, pCol.ColumnName); 
       // Every occurrence is replaced, including inside longer names that begin with pParamName.
-      return result.Replace(pParamName, newValue);
+      return pSql.Replace(pParamName, newValue);
     }
 
     protected virtual string GetSqlColumnDataType(DataColumn pColumn)

@@ -232,17 +232,17 @@ namespace Valsabex.Sql
 		/// </summary>
 		public string GetWhereListIn<T>(string pColumnName, System.Collections.Generic.IEnumerable<T> pList)
 		{
-			var sb = pColumnName;
+			var result = pColumnName;
 			if (pList.Any())
 			{
-				sb = sb + " IN (" + GetSqlValueList(pList) + ")";
+				result = result + " IN (" + GetSqlValueList(pList) + ")";
 			}
 			else
 			{
-				sb = " 1=0";
+				result = " 1=0";
 			}
 
-			return sb;
+			return result;
 		}
 
 		/// <summary>
@@ -251,23 +251,23 @@ namespace Valsabex.Sql
 		/// </summary>
 		public string GetWhereListNotIn<T>(string pColumnName, System.Collections.Generic.IList<T> pList)
 		{
-			var sb = pColumnName;
+			var result = pColumnName;
 			switch (pList.Count)
 			{
 				case 0:
-					sb = " 1=1";
+					result = " 1=1";
 					break;
 
 				case 1:
-					sb = sb + " <> " + GetSqlValue(pList[0], pList[0].GetType());
+					result = result + " <> " + GetSqlValue(pList[0], pList[0].GetType());
 					break;
 
 				default:
-					sb = sb + " NOT IN (" + GetSqlValueList(pList) + ")";
+					result = result + " NOT IN (" + GetSqlValueList(pList) + ")";
 					break;
 			}
 
-			return sb;
+			return result;
 		}
 
 		protected string ThrowNotImpExc()

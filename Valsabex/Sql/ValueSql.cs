@@ -45,8 +45,7 @@ namespace Valsabex.Sql
 		/// </summary>
 		public string ToSql()
 		{
-			var msSqlBuilder = new MsSqlSqlBuilder();
-			return msSqlBuilder.GetSqlValue(Value);
+			return new MsSqlSqlBuilder().GetSqlValue(Value);
 		}
 
 		public DateTime DateTime => Convert.ToDateTime(Value);

@@ -92,9 +92,9 @@ namespace Valsabex.Sql
 		public void AddParamListIn<T>(string pName, System.Collections.Generic.IEnumerable<T> pValueList)
 		{
 			// Values are joined with ';' into one string parameter, e.g. 1,2,3 gives "1;2;3".
-			var s = pValueList.Select(A => gm.cStrNull(A));
+			var values = pValueList.Select(x => gm.cStrNull(x));
 
-			AddParamValue(pName, string.Join(";", s.ToArray()));
+			AddParamValue(pName, string.Join(";", values.ToArray()));
 		}
 
 		public void AppendAnd(string pCondition)
@@ -248,20 +248,17 @@ namespace Valsabex.Sql
 
 		public static string GetClause(string pFieldName, int[] pValues)
 		{
-			var valueList = new List<int>(pValues);
-			return GetClause(pFieldName, valueList);
+			return GetClause(pFieldName, new List<int>(pValues));
 		}
 
 		public static string GetClause<T>(string pFieldName, System.Collections.Generic.IEnumerable<T> pValues)
 		{
-			var builder = new MsSqlSqlBuilder();
-			return builder.GetWhereListIn(pFieldName, pValues);
+			return new MsSqlSqlBuilder().GetWhereListIn(pFieldName, pValues);
 		}
 
 		public static string GetClauseNotIn<T>(string pFieldName, System.Collections.Generic.IList<T> pValues)
 		{
-			var builder = new MsSqlSqlBuilder();
-			return builder.GetWhereListNotIn(pFieldName, pValues);
+			return new MsSqlSqlBuilder().GetWhereListNotIn(pFieldName, pValues);
 		}
 		/// <summary>
 		/// Builds a new builder, leaving both operands unchanged; b's text is parenthesised.
