@@ -255,16 +255,16 @@ namespace RaportNet
             dt.ColumnAdd("Ean", typeof(string), true);
             pDs.Tables.Add(dt);
 
-            var dS = new DataTable("Series");
-            dS.ColumnAdd("ExtKeyItem", typeof(string), true); //magazynowy klucz towaru (ExtKey w StoreItem)
-            dS.ColumnAdd("CurrentQuantity", typeof(decimal), true); // bieżąca ilość
-            dS.ColumnAdd("SalePriceGross", typeof(decimal), true); // brutto z VAT
-            dS.ColumnAdd("PriceDiscountNet", typeof(decimal), true); //cena netto po rabacie
-            dS.ColumnAdd("Series", typeof(string), true); //seria
-            dS.ColumnAdd("Validity", typeof(DateTime), true); //data ważności
-            dS.ColumnAdd("DocNumber", typeof(string), true); //dokument rozchodu
-            dS.ColumnAdd("PurchaseDate", typeof(DateTime), true);
-            pDs.Tables.Add(dS);
+            var dtSeries = new DataTable("Series");
+            dtSeries.ColumnAdd("ExtKeyItem", typeof(string), true); //magazynowy klucz towaru (ExtKey w StoreItem)
+            dtSeries.ColumnAdd("CurrentQuantity", typeof(decimal), true); // bieżąca ilość
+            dtSeries.ColumnAdd("SalePriceGross", typeof(decimal), true); // brutto z VAT
+            dtSeries.ColumnAdd("PriceDiscountNet", typeof(decimal), true); //cena netto po rabacie
+            dtSeries.ColumnAdd("Series", typeof(string), true); //seria
+            dtSeries.ColumnAdd("Validity", typeof(DateTime), true); //data ważności
+            dtSeries.ColumnAdd("DocNumber", typeof(string), true); //dokument rozchodu
+            dtSeries.ColumnAdd("PurchaseDate", typeof(DateTime), true);
+            pDs.Tables.Add(dtSeries);
         }
 
         /// <summary>
