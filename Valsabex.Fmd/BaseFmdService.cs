@@ -409,8 +409,7 @@ namespace Valsabex.Fmd
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
             // Faults returned by the service arrive as WCF exceptions from this call. Business
             // results come back inside the returned response.
-            var result = client.G110Verify(request);
-            return result;
+            return client.G110Verify(request);
         }
 
         /// <summary>
@@ -446,8 +445,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G120Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G120Dispense(request);
-            return result;
+            return client.G120Dispense(request);
         }
 
         /// <summary>
@@ -489,8 +487,7 @@ namespace Valsabex.Fmd
                     ProductCode = new FmdSinglePack.ProductIdentifier_Type() { scheme = scheme_Type, Value = gtin }
                 }
             };
-            var result = client.G122DispenseManualEntry(request);
-            return result;
+            return client.G122DispenseManualEntry(request);
         }
 
         /// <summary>
@@ -525,8 +522,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G130Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G130Destroy(request);
-            return result;
+            return client.G130Destroy(request);
         }
 
         /// <summary>
@@ -560,8 +556,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G150Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G150Sample(request);
-            return result;
+            return client.G150Sample(request);
         }
 
         /// <summary>
@@ -598,8 +593,7 @@ namespace Valsabex.Fmd
             // refClientTrxId has to be the ClientTrxId of the dispense being undone, while trxId
             // identifies this undo request itself.
             request.Body = CreateRequestUndoSingleData(refClientTrxId, serial, lot, expiry, gtin, schemeType);
-            var result = client.G121UndoDispense(request);
-            return result;
+            return client.G121UndoDispense(request);
         }
 
         /// <summary>
@@ -645,8 +639,7 @@ namespace Valsabex.Fmd
                 },
                 RefClientTrxId = refClientTrxId
             };
-            var result = client.G151UndoSample(request);
-            return result;
+            return client.G151UndoSample(request);
         }
 
         /// <summary>
@@ -686,8 +679,7 @@ namespace Valsabex.Fmd
                 Body = new FmdSupport.ChangePwdRequestData_Type() { NewPassword = newPassword, Password = password },
                 Header = (FmdSupport.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSupport", Guid.NewGuid().ToString().Replace("-", ""))
             };
-            var result = client.G445ChangePassword(request);
-            return result;
+            return client.G445ChangePassword(request);
         }
 
         /// <summary>
@@ -703,8 +695,7 @@ namespace Valsabex.Fmd
             var request = new FmdSupport.G482Request();
             request.Header = (FmdSupport.RequestHeaderData_Type)
             SetHeaderRequest("Valsabex.Fmd.FmdSupport", trxId);
-            var result = client.G482LoadTermsAndConditions(request);
-            return result;
+            return client.G482LoadTermsAndConditions(request);
         }
 
         /// <summary>
@@ -738,8 +729,7 @@ namespace Valsabex.Fmd
             var request = new FmdSupport.G487Request();
             request.Header = (FmdSupport.RequestHeaderData_Type)
             SetHeaderRequest("Valsabex.Fmd.FmdSupport", trxId);
-            var result = client.G487LoadDataPrivacyPolicies(request);
-            return result;
+            return client.G487LoadDataPrivacyPolicies(request);
         }
 
         #endregion
@@ -776,8 +766,7 @@ namespace Valsabex.Fmd
             request.Body.ProductCodeList[0] = new FmdMasterData.ProductIdentifier_Type();
             request.Body.ProductCodeList[0].scheme = scheme;
             request.Body.ProductCodeList[0].Value = gtin;
-            var result = client.G101DownloadProductMasterData(request);
-            return result;
+            return client.G101DownloadProductMasterData(request);
         }
         #endregion
     }
