@@ -39,9 +39,9 @@ namespace Valsabex.Fmd
 
             try
             {
-                FmdMixedBulk.G195Response G195Response = service.G195SubmitBulkTransaction(g195Request);
+                FmdMixedBulk.G195Response g195Response = service.G195SubmitBulkTransaction(g195Request);
                 service.Close();
-                return G195Response;
+                return g195Response;
             }
             catch
             {
