@@ -98,7 +98,7 @@ namespace Valsabex.Fmd
             Type headerRequestType = Type.GetType($"{serviceName}.RequestHeaderData_Type");
             Type authType = Type.GetType($"{serviceName}.RequestAuthHeaderData_Type");
             Type softwareType = Type.GetType($"{serviceName}.UserSoftware_Type");
-            Type requestTransctionType = Type.GetType($"{serviceName}.RequestTransactionHeaderData_Type");
+            Type requestTransactionType = Type.GetType($"{serviceName}.RequestTransactionHeaderData_Type");
             // dynamic is used because each service proxy declares its own header, auth, software
             // and transaction types with the same member names. One routine can fill any of them,
             // and the caller casts the result to that proxy's RequestHeaderData_Type. A member
@@ -107,7 +107,7 @@ namespace Valsabex.Fmd
             dynamic operationRequest = Activator.CreateInstance(headerRequestType);
             dynamic authRequest = Activator.CreateInstance(authType);
             dynamic operationSoftware = Activator.CreateInstance(softwareType);
-            dynamic requestTransaction = Activator.CreateInstance(requestTransctionType);
+            dynamic requestTransaction = Activator.CreateInstance(requestTransactionType);
             authRequest.ClientLoginId = _fmdConfiguration.LoginID;
             authRequest.UserId = _fmdConfiguration.UserID;
             authRequest.Password = _fmdConfiguration.Password;
@@ -455,7 +455,7 @@ namespace Valsabex.Fmd
         /// <param name="trxId">Transaction ID</param>
         /// <param name="serial">Serial number of the unit</param>
         /// <param name="gtin">GTIN Product Code</param>
-        /// <param name="scheme_Type">
+        /// <param name="schemeType">
         /// Type: int (optional) - Determines the type of Product Code contained in attribute Value.
         /// If ProductCodeType is GTIN, it must conform to GS1 GTIN format. 
         /// If ProductCodeType is NTIN, it must conform to 10-digit NTIN. 
@@ -464,7 +464,7 @@ namespace Valsabex.Fmd
         /// </param>
         /// <returns></returns>
         /// <exception cref="System.Exception">Uszkodzony kod - brak przynajmniej jednego z wymaganych elementów</exception>
-        public FmdSinglePack.G122Response G122_DispenseSinglePackManualEntry(string trxId, string serial, string gtin, FmdSinglePack.CatalogProductSchema_Type scheme_Type = FmdSinglePack.CatalogProductSchema_Type.GTIN)
+        public FmdSinglePack.G122Response G122_DispenseSinglePackManualEntry(string trxId, string serial, string gtin, FmdSinglePack.CatalogProductSchema_Type schemeType = FmdSinglePack.CatalogProductSchema_Type.GTIN)
         {
             // Manual entry needs only the serial and the product code. Batch and expiry are not
             // sent in this request at all.
@@ -484,7 +484,7 @@ namespace Valsabex.Fmd
                 Pack = new FmdSinglePack.RequestPack_Type() { sn = serial },
                 Product = new FmdSinglePack.ManualRequestData_TypeProduct()
                 {
-                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { scheme = scheme_Type, Value = gtin }
+                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { scheme = schemeType, Value = gtin }
                 }
             };
             return client.G122DispenseManualEntry(request);
@@ -606,7 +606,7 @@ namespace Valsabex.Fmd
         /// <param name="gtin">GTIN Product Code</param>
         /// <param name="lot">Lot number</param>
         /// <param name="expiry">Expiration date</param>
-        /// <param name="scheme_Type">
+        /// <param name="schemeType">
         /// Type: int (optional) - Determines the type of Product Code contained in attribute Value.
         /// If ProductCodeType is GTIN, it must conform to GS1 GTIN format. 
         /// If ProductCodeType is NTIN, it must conform to 10-digit NTIN. 
@@ -615,7 +615,7 @@ namespace Valsabex.Fmd
         /// </param>
         /// <returns></returns>
         /// <exception cref="System.Exception">Uszkodzony kod - brak przynajmniej jednego z wymaganych elementów</exception>
-        public FmdSinglePack.G151Response G151_UndoSampleSinglePack(string trxId, string refClientTrxId, string serial, string gtin, string lot, string expiry, FmdSinglePack.CatalogProductSchema_Type scheme_Type = FmdSinglePack.CatalogProductSchema_Type.GTIN)
+        public FmdSinglePack.G151Response G151_UndoSampleSinglePack(string trxId, string refClientTrxId, string serial, string gtin, string lot, string expiry, FmdSinglePack.CatalogProductSchema_Type schemeType = FmdSinglePack.CatalogProductSchema_Type.GTIN)
         {
             // Like the other undo, only the pack fields are checked, not refClientTrxId.
             if (String.IsNullOrWhiteSpace(serial) || String.IsNullOrWhiteSpace(gtin) ||
@@ -635,7 +635,7 @@ namespace Valsabex.Fmd
                 Product = new FmdSinglePack.RequestProduct_Type()
                 {
                     Batch = new FmdSinglePack.BaseBatch_Type() { Id = lot, ExpDate = expiry },
-                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { Value = gtin, scheme = scheme_Type }
+                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { Value = gtin, scheme = schemeType }
                 },
                 RefClientTrxId = refClientTrxId
             };
