@@ -98,7 +98,7 @@ namespace Valsabex.Fmd
             Type headerRequestType = Type.GetType($"{serviceName}.RequestHeaderData_Type");
             Type authType = Type.GetType($"{serviceName}.RequestAuthHeaderData_Type");
             Type softwareType = Type.GetType($"{serviceName}.UserSoftware_Type");
-            Type requestTransctionType = Type.GetType($"{serviceName}.RequestTransactionHeaderData_Type");
+            Type requestTransactionType = Type.GetType($"{serviceName}.RequestTransactionHeaderData_Type");
             // dynamic is used because each service proxy declares its own header, auth, software
             // and transaction types with the same member names. One routine can fill any of them,
             // and the caller casts the result to that proxy's RequestHeaderData_Type. A member
@@ -107,7 +107,7 @@ namespace Valsabex.Fmd
             dynamic operationRequest = Activator.CreateInstance(headerRequestType);
             dynamic authRequest = Activator.CreateInstance(authType);
             dynamic operationSoftware = Activator.CreateInstance(softwareType);
-            dynamic requestTransaction = Activator.CreateInstance(requestTransctionType);
+            dynamic requestTransaction = Activator.CreateInstance(requestTransactionType);
             authRequest.ClientLoginId = _fmdConfiguration.LoginID;
             authRequest.UserId = _fmdConfiguration.UserID;
             authRequest.Password = _fmdConfiguration.Password;
@@ -409,8 +409,7 @@ namespace Valsabex.Fmd
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
             // Faults returned by the service arrive as WCF exceptions from this call. Business
             // results come back inside the returned response.
-            var result = client.G110Verify(request);
-            return result;
+            return client.G110Verify(request);
         }
 
         /// <summary>
@@ -446,8 +445,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G120Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G120Dispense(request);
-            return result;
+            return client.G120Dispense(request);
         }
 
         /// <summary>
@@ -457,7 +455,7 @@ namespace Valsabex.Fmd
         /// <param name="trxId">Transaction ID</param>
         /// <param name="serial">Serial number of the unit</param>
         /// <param name="gtin">GTIN Product Code</param>
-        /// <param name="scheme_Type">
+        /// <param name="schemeType">
         /// Type: int (optional) - Determines the type of Product Code contained in attribute Value.
         /// If ProductCodeType is GTIN, it must conform to GS1 GTIN format. 
         /// If ProductCodeType is NTIN, it must conform to 10-digit NTIN. 
@@ -466,7 +464,7 @@ namespace Valsabex.Fmd
         /// </param>
         /// <returns></returns>
         /// <exception cref="System.Exception">Uszkodzony kod - brak przynajmniej jednego z wymaganych elementów</exception>
-        public FmdSinglePack.G122Response G122_DispenseSinglePackManualEntry(string trxId, string serial, string gtin, FmdSinglePack.CatalogProductSchema_Type scheme_Type = FmdSinglePack.CatalogProductSchema_Type.GTIN)
+        public FmdSinglePack.G122Response G122_DispenseSinglePackManualEntry(string trxId, string serial, string gtin, FmdSinglePack.CatalogProductSchema_Type schemeType = FmdSinglePack.CatalogProductSchema_Type.GTIN)
         {
             // Manual entry needs only the serial and the product code. Batch and expiry are not
             // sent in this request at all.
@@ -486,11 +484,10 @@ namespace Valsabex.Fmd
                 Pack = new FmdSinglePack.RequestPack_Type() { sn = serial },
                 Product = new FmdSinglePack.ManualRequestData_TypeProduct()
                 {
-                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { scheme = scheme_Type, Value = gtin }
+                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { scheme = schemeType, Value = gtin }
                 }
             };
-            var result = client.G122DispenseManualEntry(request);
-            return result;
+            return client.G122DispenseManualEntry(request);
         }
 
         /// <summary>
@@ -525,8 +522,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G130Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G130Destroy(request);
-            return result;
+            return client.G130Destroy(request);
         }
 
         /// <summary>
@@ -560,8 +556,7 @@ namespace Valsabex.Fmd
             var request = new FmdSinglePack.G150Request();
             request.Header = (FmdSinglePack.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSinglePack", trxId);
             request.Body = CreateSinglepackRequestData(serial, lot, expiry, gtin, schemeType);
-            var result = client.G150Sample(request);
-            return result;
+            return client.G150Sample(request);
         }
 
         /// <summary>
@@ -598,8 +593,7 @@ namespace Valsabex.Fmd
             // refClientTrxId has to be the ClientTrxId of the dispense being undone, while trxId
             // identifies this undo request itself.
             request.Body = CreateRequestUndoSingleData(refClientTrxId, serial, lot, expiry, gtin, schemeType);
-            var result = client.G121UndoDispense(request);
-            return result;
+            return client.G121UndoDispense(request);
         }
 
         /// <summary>
@@ -612,7 +606,7 @@ namespace Valsabex.Fmd
         /// <param name="gtin">GTIN Product Code</param>
         /// <param name="lot">Lot number</param>
         /// <param name="expiry">Expiration date</param>
-        /// <param name="scheme_Type">
+        /// <param name="schemeType">
         /// Type: int (optional) - Determines the type of Product Code contained in attribute Value.
         /// If ProductCodeType is GTIN, it must conform to GS1 GTIN format. 
         /// If ProductCodeType is NTIN, it must conform to 10-digit NTIN. 
@@ -621,7 +615,7 @@ namespace Valsabex.Fmd
         /// </param>
         /// <returns></returns>
         /// <exception cref="System.Exception">Uszkodzony kod - brak przynajmniej jednego z wymaganych elementów</exception>
-        public FmdSinglePack.G151Response G151_UndoSampleSinglePack(string trxId, string refClientTrxId, string serial, string gtin, string lot, string expiry, FmdSinglePack.CatalogProductSchema_Type scheme_Type = FmdSinglePack.CatalogProductSchema_Type.GTIN)
+        public FmdSinglePack.G151Response G151_UndoSampleSinglePack(string trxId, string refClientTrxId, string serial, string gtin, string lot, string expiry, FmdSinglePack.CatalogProductSchema_Type schemeType = FmdSinglePack.CatalogProductSchema_Type.GTIN)
         {
             // Like the other undo, only the pack fields are checked, not refClientTrxId.
             if (String.IsNullOrWhiteSpace(serial) || String.IsNullOrWhiteSpace(gtin) ||
@@ -641,12 +635,11 @@ namespace Valsabex.Fmd
                 Product = new FmdSinglePack.RequestProduct_Type()
                 {
                     Batch = new FmdSinglePack.BaseBatch_Type() { Id = lot, ExpDate = expiry },
-                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { Value = gtin, scheme = scheme_Type }
+                    ProductCode = new FmdSinglePack.ProductIdentifier_Type() { Value = gtin, scheme = schemeType }
                 },
                 RefClientTrxId = refClientTrxId
             };
-            var result = client.G151UndoSample(request);
-            return result;
+            return client.G151UndoSample(request);
         }
 
         /// <summary>
@@ -686,8 +679,7 @@ namespace Valsabex.Fmd
                 Body = new FmdSupport.ChangePwdRequestData_Type() { NewPassword = newPassword, Password = password },
                 Header = (FmdSupport.RequestHeaderData_Type)SetHeaderRequest("Valsabex.Fmd.FmdSupport", Guid.NewGuid().ToString().Replace("-", ""))
             };
-            var result = client.G445ChangePassword(request);
-            return result;
+            return client.G445ChangePassword(request);
         }
 
         /// <summary>
@@ -703,8 +695,7 @@ namespace Valsabex.Fmd
             var request = new FmdSupport.G482Request();
             request.Header = (FmdSupport.RequestHeaderData_Type)
             SetHeaderRequest("Valsabex.Fmd.FmdSupport", trxId);
-            var result = client.G482LoadTermsAndConditions(request);
-            return result;
+            return client.G482LoadTermsAndConditions(request);
         }
 
         /// <summary>
@@ -738,8 +729,7 @@ namespace Valsabex.Fmd
             var request = new FmdSupport.G487Request();
             request.Header = (FmdSupport.RequestHeaderData_Type)
             SetHeaderRequest("Valsabex.Fmd.FmdSupport", trxId);
-            var result = client.G487LoadDataPrivacyPolicies(request);
-            return result;
+            return client.G487LoadDataPrivacyPolicies(request);
         }
 
         #endregion
@@ -776,8 +766,7 @@ namespace Valsabex.Fmd
             request.Body.ProductCodeList[0] = new FmdMasterData.ProductIdentifier_Type();
             request.Body.ProductCodeList[0].scheme = scheme;
             request.Body.ProductCodeList[0].Value = gtin;
-            var result = client.G101DownloadProductMasterData(request);
-            return result;
+            return client.G101DownloadProductMasterData(request);
         }
         #endregion
     }
