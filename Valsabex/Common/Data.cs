@@ -68,8 +68,8 @@ namespace Valsabex.Common {
         public static void AddDsRelation(DataSet pDs, string pParentTableName, string[] pParentColumns, string pChildTableName, string[] pChildColumns) {
             // Default name. For example, dtCompany and dtProject give
             // "Relation_dtCompany_dtProject".
-            var relationtName = string.Format("Relation_{0}_{1}", pParentTableName, pChildTableName);
-            AddDsRelation(pDs, relationtName, pParentTableName, pParentColumns, pChildTableName, pChildColumns);
+            var relationName = string.Format("Relation_{0}_{1}", pParentTableName, pChildTableName);
+            AddDsRelation(pDs, relationName, pParentTableName, pParentColumns, pChildTableName, pChildColumns);
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace Valsabex.Common {
         private static void CopyColumns(DataTable pSrcTbl, DataTable pDstTbl, string pColumns, bool pFullColumnsName) {
             // Gives the wildcard for the source table, for example "dtCompany.*", or just ".*"
             // when full names are off.
-            var pSrcTblAllColumns = (pFullColumnsName ? pSrcTbl.TableName : "") + ".*";
+            var srcTblAllColumns = (pFullColumnsName ? pSrcTbl.TableName : "") + ".*";
             foreach (DataColumn srcCol in pSrcTbl.Columns) {
                 var dstColName = srcCol.ColumnName;
                 if (pFullColumnsName) {
@@ -423,7 +423,7 @@ namespace Valsabex.Common {
                 // Existing target columns are never replaced, so the joined columns added
                 // beforehand keep their type.
                 if (!pDstTbl.Columns.Contains(dstColName))
-                    if ((pColumns.IndexOf(dstColName) >= 0) || (pColumns.Contains(pSrcTblAllColumns))) {
+                    if ((pColumns.IndexOf(dstColName) >= 0) || (pColumns.Contains(srcTblAllColumns))) {
                         pDstTbl.Columns.Add(dstColName, srcCol.DataType);
                     }
             }
@@ -458,14 +458,14 @@ namespace Valsabex.Common {
 
             // Every row of the first table is paired with every row of the second. For example, 3
             // and 4 rows give 12 cross rows.
-            foreach (DataRow dtR1 in dtRelation1.Select()) {
-                foreach (DataRow dtR2 in dtRelation2.Select()) {
+            foreach (DataRow firstRow in dtRelation1.Select()) {
+                foreach (DataRow secondRow in dtRelation2.Select()) {
                     DataRow newRow = crossTable.NewRow();
                     newRow[0] = false;
                     // CopyValuesSafe fills both plain-named and Table.Column-named targets, so the
                     // two joined columns and the extra columns are all filled from each side.
-                    Data.CopyValuesSafe(dtR1, newRow);
-                    Data.CopyValuesSafe(dtR2, newRow);
+                    Data.CopyValuesSafe(firstRow, newRow);
+                    Data.CopyValuesSafe(secondRow, newRow);
                     crossTable.Rows.Add(newRow);
                 }
             }
@@ -518,22 +518,22 @@ namespace Valsabex.Common {
         /// <param name="pConTable">Cel</param>
         public static void CrossJoinToCon(DataTable pCrossJoinTable, DataTable pConTable) {
             var sqlBuilder = new MsSqlSqlBuilder();
-            foreach (DataRow crosJoinDR in pCrossJoinTable.Select()) {
+            foreach (DataRow crossJoinRow in pCrossJoinTable.Select()) {
                 //tworzymy warunek dla wyboru
-                string exp = sqlBuilder.GetSqlColumnValuePair(crosJoinDR, crosJoinDR.Table.Columns[1].ColumnName)
-                             + " AND " + sqlBuilder.GetSqlColumnValuePair(crosJoinDR, crosJoinDR.Table.Columns[2].ColumnName);
+                string exp = sqlBuilder.GetSqlColumnValuePair(crossJoinRow, crossJoinRow.Table.Columns[1].ColumnName)
+                             + " AND " + sqlBuilder.GetSqlColumnValuePair(crossJoinRow, crossJoinRow.Table.Columns[2].ColumnName);
                 var currentRows = pConTable.Select(exp);
                 //jeżeli w con nie ma zależności a w crossJoin jest tę zależność należy zapisać
-                if (gm.cBoolNull(crosJoinDR[0]) && currentRows.Length == 0) {
+                if (gm.cBoolNull(crossJoinRow[0]) && currentRows.Length == 0) {
                     var dtRowToSave = pConTable.NewRow();
                     Data.SetPrimaryKeyValue(dtRowToSave);
                     Data.SetSystemFields(dtRowToSave, DBNull.Value, DBNull.Value);
-                    Data.CopyValuesSafe(crosJoinDR, dtRowToSave);
+                    Data.CopyValuesSafe(crossJoinRow, dtRowToSave);
                     pConTable.Rows.Add(dtRowToSave);
                 }
                 // An unchecked pair that exists exactly once in con is deleted. Pairs with several
                 // matches are left untouched.
-                if (!gm.cBoolNull(crosJoinDR[0]) && currentRows.Length == 1) {
+                if (!gm.cBoolNull(crossJoinRow[0]) && currentRows.Length == 1) {
                     //jeżeli w con jest zależność a w crossJoin jej nie ma należy usunąć
                     currentRows[0].Delete();
                 }
@@ -582,11 +582,11 @@ namespace Valsabex.Common {
         /// <param name="pParentTable">Table macierzysta</param>
         /// <param name="pRecursive">true oznacza rekursywne sprawdzanie, false oznacza, że sprawdzane są tylko elementy bezpośrednio powiązane z pParentTable</param>
         public static List<DataTable> GetChildTables(DataTable pParentTable, bool pRecursive) {
-            List<DataTable> ChildTables = new List<DataTable>();
+            List<DataTable> childTables = new List<DataTable>();
 
-            FillChildTables(pParentTable, ChildTables, pRecursive);
+            FillChildTables(pParentTable, childTables, pRecursive);
 
-            return ChildTables;
+            return childTables;
         }
 
         /// <summary>
@@ -598,18 +598,18 @@ namespace Valsabex.Common {
         /// <returns>Lista wartości, które wystąpiły więcej niż raz (każde kolejne wystąpienie jest dodawane).</returns>
         public static List<T> GetDuplicateValuesList<T>(DataTable pDT, string pColumnName) {
             object prevValue = new object();
-            List<T> lstPrevValues = new List<T>();
+            List<T> duplicates = new List<T>();
             foreach (DataRow srcRow in pDT.Select("", pColumnName)) {
                 // Sorting on the column puts equal values next to each other, so comparing each
                 // value with the one before it finds the repeats. For example, 1,1,1,2 gives
                 // [1,1]. The starting sentinel is a fresh object that equals nothing, so the first
                 // row is never counted.
                 if (prevValue.Equals(srcRow[pColumnName])) {
-                    lstPrevValues.Add((T)srcRow[pColumnName]);
+                    duplicates.Add((T)srcRow[pColumnName]);
                 }
                 prevValue = srcRow[pColumnName];
             }
-            return lstPrevValues;
+            return duplicates;
         }
 
         public static object GetFirstValueSafe(DataSet pDs, string pTableName, string pColumnName, string pFilterExpression = "") {
