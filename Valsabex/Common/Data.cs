@@ -273,9 +273,9 @@ namespace Valsabex.Common {
             return Array.IndexOf(pCol.Table.PrimaryKey, pCol) >= 0;
         }
 
-        public static bool ColumnRenameSafe(DataTable table, string destinationColName, Type columnType, params string[] sourceColumnNames) {
-            if (!ColumnRenameSafe(table, destinationColName, sourceColumnNames)) {
-                ColumnAddSafe(table, destinationColName, columnType, true, null, null);
+        public static bool ColumnRenameSafe(DataTable pTable, string pDestColName, Type pColumnType, params string[] pSourceColumnNames) {
+            if (!ColumnRenameSafe(pTable, pDestColName, pSourceColumnNames)) {
+                ColumnAddSafe(pTable, pDestColName, pColumnType, true, null, null);
                 return false;
             }
             return true;
@@ -756,10 +756,10 @@ namespace Valsabex.Common {
             return null;
         }
 
-        public static DataColumn[] GetSchemaDiff(DataTable table1, DataTable table2) {
+        public static DataColumn[] GetSchemaDiff(DataTable pTable1, DataTable pTable2) {
             List<DataColumn> retCols = new List<DataColumn>();
-            foreach (DataColumn c1 in table1.Columns) {
-                if (!table2.Columns.Contains(c1.ColumnName)) {
+            foreach (DataColumn c1 in pTable1.Columns) {
+                if (!pTable2.Columns.Contains(c1.ColumnName)) {
                     retCols.Add(c1);
                 }
             }
@@ -1591,12 +1591,12 @@ namespace Valsabex.Common {
         /// <summary>
         /// Sets row state to Added.
         /// </summary>
-        /// <param name="dt">Table to change row state.</param>
-        public static void SetAddedRows(DataTable dt) {
+        /// <param name="pTable">Table to change row state.</param>
+        public static void SetAddedRows(DataTable pTable) {
             // SetAdded works only on Unchanged rows, so the changes are accepted first. Rows that
             // were Deleted are removed by AcceptChanges and do not come back as Added.
-            dt.AcceptChanges();
-            foreach (DataRow dr in dt.Rows) {
+            pTable.AcceptChanges();
+            foreach (DataRow dr in pTable.Rows) {
                 dr.SetAdded();
             }
         }
@@ -1862,8 +1862,8 @@ namespace Valsabex.Common {
         }
 
         [Obsolete("This method is obsolete; use method DataTable.ColumnsRemoveBeside(...) instead")]
-        public static void RemoveColumnsBeside(DataTable pTable, string[] pColumns, bool IsCaseSensitive) {
-            Valsabex.Utils.Data.Extensions.DataTableExtensions.ColumnsRemoveBeside(pTable, IsCaseSensitive, pColumns);
+        public static void RemoveColumnsBeside(DataTable pTable, string[] pColumns, bool pIsCaseSensitive) {
+            Valsabex.Utils.Data.Extensions.DataTableExtensions.ColumnsRemoveBeside(pTable, pIsCaseSensitive, pColumns);
         }
 
         [Obsolete("This method is obsolete; use method DataTable.ColumnsRemoveBeside(...) instead")]
