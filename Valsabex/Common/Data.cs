@@ -1037,8 +1037,7 @@ namespace Valsabex.Common {
             // Added rows are copied first, then modified rows, then deleted rows. The modified and
             // deleted passes find target rows with Rows.Find, which needs a primary key on pDst
             // whose columns line up with pSrc.PrimaryKey.
-            DataRow[] drs = pSrc.Select("", "", DataViewRowState.Added);
-            foreach (DataRow srcRow in drs) {
+            foreach (DataRow srcRow in pSrc.Select("", "", DataViewRowState.Added)) {
                 DataRow newRow = pDst.NewRow();
                 Data.RowCopy(srcRow, newRow);
                 pDst.Rows.Add(newRow);
@@ -1450,8 +1449,7 @@ namespace Valsabex.Common {
         /// <param name="pDstTable">Tabela docelowa</param>
         /// <param name="pSrcFilter">Filtr, taki jak stosuje się w DataTable.Select(pFilter).</param>
         public static void RowsCopy(DataTable pSrcTable, DataTable pDstTable, string pSrcFilter) {
-            DataRow[] drs = pSrcTable.Select(pSrcFilter);
-            foreach (DataRow srcRow in drs) {
+            foreach (DataRow srcRow in pSrcTable.Select(pSrcFilter)) {
                 DataRow newRow = pDstTable.NewRow();
                 Data.RowCopy(srcRow, newRow);
                 pDstTable.Rows.Add(newRow);
@@ -1898,7 +1896,7 @@ namespace Valsabex.Common {
 
         [Obsolete("This method is obsolete; use method ICollection<DataRowView>.Distinct(...) instead")]
         public static List<T> Distinct<T>(DataRowView[] pDataRowView, string pColumnName) {
-            return Valsabex.Utils.Data.Extensions.DataRowExtensions.Distinct<T>((ICollection<DataRowView>)pDataRowView, pColumnName);
+            return Valsabex.Utils.Data.Extensions.DataRowExtensions.Distinct<T>(pDataRowView, pColumnName);
         }
 
         [Obsolete("This method is obsolete; use method DataTable.ListGetWithDeleted(...) instead")]
