@@ -8,14 +8,14 @@ namespace Valsabex.Common
    {
       public static string ToString(decimal pNumber)
       {
-         long num1 = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) / 100L;
-         long num2 = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) % 100L;
-         return Strings.Trim(ConvNbr2Words(num1) + GetEnd(":złotych:złoty:złote:złotych:", (int)num1) + ConvNbr2Words(num2) + GetEnd(":groszy:grosz:grosze:groszy:", (int)num2));
+         long zloty = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) / 100L;
+         long grosze = System.Convert.ToInt64(decimal.Multiply(pNumber, 100m)) % 100L;
+         return Strings.Trim(ConvNbr2Words(zloty) + GetEnd(":złotych:złoty:złote:złotych:", (int)zloty) + ConvNbr2Words(grosze) + GetEnd(":groszy:grosz:grosze:groszy:", (int)grosze));
       }
 
       public static double VATDel(Double pValue, int pVat)
       {
-         return System.Math.Round(pValue / (1.0 + (double)pVat / 100.0), 2);
+         return System.Math.Round(pValue / (1.0 + pVat / 100.0), 2);
       }
 
 
@@ -23,12 +23,12 @@ namespace Valsabex.Common
       {
          if (number != 0L)
          {
-            int Nbr1 = (int)(number / 1000000L);
-            string str1 = Get1To999(Nbr1) + GetEnd("::milion:miliony:milionów:", Nbr1);
-            int Nbr2 = (int)(number / 1000L % 1000L);
-            string str2 = str1 + Get1To999(Nbr2) + GetEnd("::tysiąc:tysiące:tysięcy:", Nbr2);
-            int Nbr3 = (int)(number % 1000L);
-            return str2 + Get1To999(Nbr3);
+            int millions = (int)(number / 1000000L);
+            string millionsWords = Get1To999(millions) + GetEnd("::milion:miliony:milionów:", millions);
+            int thousands = (int)(number / 1000L % 1000L);
+            string thousandsWords = millionsWords + Get1To999(thousands) + GetEnd("::tysiąc:tysiące:tysięcy:", thousands);
+            int units = (int)(number % 1000L);
+            return thousandsWords + Get1To999(units);
          }
 
          return "zero ";
@@ -38,8 +38,8 @@ namespace Valsabex.Common
       {
          if (Nbr == 0)
             return "";
-         string Source = GetElement(":sto:dwieście:trzysta:czterysta:pięćset:sześćset:siedemset:osiemset:dziewięćset:", Nbr / 100);
-         return Nbr % 100 >= 11 & Nbr % 100 <= 19 ? Source + GetElement(":jedenaście:dwanaście:trzynaście:czternaście:piętnaście:szesnaście:siedemnaście:osiemnaście:dziewiętnaście:", Nbr % 100 - 10) : Source + GetElement(":dziesięć:dwadzieścia:trzydzieści:czterdzieści:pięćdziesiąt:sześćdziesiąt:siedemdziesiąt:osiemdziesiąt:dziewięćdziesiąt:", Nbr % 100 / 10) + GetElement(":jeden:dwa:trzy:cztery:pięć:sześć:siedem:osiem:dziewięć:", Nbr % 10);
+         string hundreds = GetElement(":sto:dwieście:trzysta:czterysta:pięćset:sześćset:siedemset:osiemset:dziewięćset:", Nbr / 100);
+         return Nbr % 100 >= 11 & Nbr % 100 <= 19 ? hundreds + GetElement(":jedenaście:dwanaście:trzynaście:czternaście:piętnaście:szesnaście:siedemnaście:osiemnaście:dziewiętnaście:", Nbr % 100 - 10) : hundreds + GetElement(":dziesięć:dwadzieścia:trzydzieści:czterdzieści:pięćdziesiąt:sześćdziesiąt:siedemdziesiąt:osiemdziesiąt:dziewięćdziesiąt:", Nbr % 100 / 10) + GetElement(":jeden:dwa:trzy:cztery:pięć:sześć:siedem:osiem:dziewięć:", Nbr % 10);
       }
 
       private static string GetElement(string Source, int No)
@@ -83,8 +83,8 @@ namespace Valsabex.Common
             case 19:
                return GetElement(Source, 4);
             default:
-               int num = number % 100;
-               if (num < 11 || num > 19)
+               int lastTwoDigits = number % 100;
+               if (lastTwoDigits < 11 || lastTwoDigits > 19)
                {
                   switch (number % 10)
                   {
