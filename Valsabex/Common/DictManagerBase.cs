@@ -42,16 +42,16 @@ namespace Valsabex.Common
 
         public TDataTable GetTypedDictionaryTable<TDataTable>() where TDataTable : TypedDataTable, new()
         {
-            string pDictName = TableNameProvider.GetTableName<TDataTable>();
-            if (pDictName.StartsWith("ViewDic"))
-                pDictName = pDictName.Substring("ViewDic".Length);
+            string dictName = TableNameProvider.GetTableName<TDataTable>();
+            if (dictName.StartsWith("ViewDic"))
+                dictName = dictName.Substring("ViewDic".Length);
             try
             {
-                return GetDict<TDataTable>(pDictName);
+                return GetDict<TDataTable>(dictName);
             }
             catch (Exception ex)
             {
-                throw new ArgumentException($"Nie udało się pobrać słownika \"{pDictName}\".", ex);
+                throw new ArgumentException($"Nie udało się pobrać słownika \"{dictName}\".", ex);
             }
         }
 
@@ -142,9 +142,9 @@ namespace Valsabex.Common
                 throw new ArgumentException("DictionaryItem.Count = " + rows.Length.ToString() + " " + pDictName, "pValue");
         }
 
-        public string GetKey(string pDicTName, long pById)
+        public string GetKey(string pDictName, long pById)
         {
-            DataRow[] rows = GetDic(pDicTName).Table.Select("id=" + pById.ToString());
+            DataRow[] rows = GetDic(pDictName).Table.Select("id=" + pById.ToString());
             if (rows.Length == 1)
                 return rows[0]["Key"].ToString();
             else

@@ -135,8 +135,8 @@ namespace Valsabex.Common
 
         public object GetKeyByValue(string pValue, object pOptionalValue)
         {
-            string pColumnName = GetVisibleCols()[0];
-            DataRow[] rows = Table.Select(string.Format("[{0}] = '{1}'", pColumnName, pValue?.Replace("'", "''")));
+            string columnName = GetVisibleCols()[0];
+            DataRow[] rows = Table.Select(string.Format("[{0}] = '{1}'", columnName, pValue?.Replace("'", "''")));
             if (rows.Length == 1) return rows[0][PkName];
             else return pOptionalValue;
         }
@@ -293,9 +293,9 @@ namespace Valsabex.Common
             return Table.AsEnumerable().ToDictionary(x => x.Field<object>(PkName), x => GetValue(x.Field<object>(PkName), null));
         }
 
-        public Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(string KeyColName, string ValColName)
+        public Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(string pKeyColName, string pValColName)
         {
-            return Table.AsEnumerable().ToDictionary(x => x.Field<TKey>(KeyColName), x => x.Field<TValue>(ValColName));
+            return Table.AsEnumerable().ToDictionary(x => x.Field<TKey>(pKeyColName), x => x.Field<TValue>(pValColName));
         }
 
         public Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(Func<object, TValue> valueSelector, IEqualityComparer<TKey> comparer = null)
