@@ -59,7 +59,7 @@ namespace Valsabex.Common
           Action<BscProcedure> pConfigFunction,
           Keys? pFuncKey,
           BscProcedure.eVisibility? pVisibility,
-          Keys modifier = Keys.Control)
+          Keys pModifier = Keys.Control)
       {
          Procedure = pProcedure;
          m_Key = Guid.NewGuid();
@@ -69,18 +69,18 @@ namespace Valsabex.Common
          m_Configure = pConfigFunction;
          Shortcut = pFuncKey.GetValueOrDefault();
          Visibility = pVisibility.GetValueOrDefault(eVisibility.Panel);
-         Modifier = modifier;
+         Modifier = pModifier;
       }
 
       public BscProcedure(
           StdProcedure pProcedure,
           Keys pShortcut,
-          Keys modifier = Keys.Control)
+          Keys pModifier = Keys.Control)
       {
          Procedure = pProcedure;
          Shortcut = pShortcut;
          m_Key = Guid.NewGuid();
-         Modifier = modifier;
+         Modifier = pModifier;
       }
 
 
