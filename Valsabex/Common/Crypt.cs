@@ -18,7 +18,7 @@ namespace Valsabex.Common
       public string Decrypt(string cipherString, bool useHashing)
       {
          byte[] keyArray;
-         byte[] toEncryptArray = System.Convert.FromBase64String(cipherString);
+         byte[] toDecryptArray = System.Convert.FromBase64String(cipherString);
 
          if (useHashing)
          {
@@ -35,7 +35,7 @@ namespace Valsabex.Common
          tdes.Padding = PaddingMode.PKCS7;
 
          ICryptoTransform cTransform = tdes.CreateDecryptor();
-         byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+         byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
          tdes.Clear();
 
          return Encoding.UTF8.GetString(resultArray);

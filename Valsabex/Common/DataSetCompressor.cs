@@ -33,9 +33,9 @@ namespace Valsabex.Common
             if (compressedBytes == null)
                 return new DataSet();
 
-            using (MemoryStream str1 = new MemoryStream(compressedBytes))
+            using (MemoryStream compressedStream = new MemoryStream(compressedBytes))
             {
-                return Decompress(str1);
+                return Decompress(compressedStream);
             }
         }
 
