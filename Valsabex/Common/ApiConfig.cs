@@ -130,7 +130,7 @@ namespace Valsabex.Common
         {
             get
             {
-                string value = string.Empty;
+                string value;
 
                 if (IsDev)
                 {

@@ -9,8 +9,7 @@ namespace Valsabex.Common
 			string filePath;
 			do
 			{
-				filePath = pDirPath;
-				filePath = Path.Combine( filePath, Path.ChangeExtension( Path.GetRandomFileName(), pExtension ) );
+				filePath = Path.Combine( pDirPath, Path.ChangeExtension( Path.GetRandomFileName(), pExtension ) );
 			}
 			while ( File.Exists( filePath ) ) ;
 
