@@ -35,23 +35,23 @@ namespace Valsabex.Common
             catch { stream.Dispose(); throw; }
         }
 
-        public CachedCsvReaderEx(string pFileName, Encoding pEncoding, bool pHasHeaders, char pDelimeter)
+        public CachedCsvReaderEx(string pFileName, Encoding pEncoding, bool pHasHeaders, char pDelimiter)
         {
             m_Encoding = pEncoding;
             var stream = new StreamReader(pFileName, m_Encoding);
             m_Stream = stream;
-            m_Base = new CachedCsvReader(stream, pHasHeaders, pDelimeter);
+            m_Base = new CachedCsvReader(stream, pHasHeaders, pDelimiter);
             m_Base.SkipEmptyLines = true;
             try { m_Headers = m_Base.GetFieldHeaders(); }
             catch { stream.Dispose(); throw; }
         }
 
-        public CachedCsvReaderEx(Stream fileStream, Encoding pEncoding, bool pHasHeaders, char pDelimeter)
+        public CachedCsvReaderEx(Stream fileStream, Encoding pEncoding, bool pHasHeaders, char pDelimiter)
         {
             var stream = new StreamReader(fileStream, pEncoding, true);
             m_Stream = stream;
             
-            m_Base = new CachedCsvReader(stream, pHasHeaders, pDelimeter);
+            m_Base = new CachedCsvReader(stream, pHasHeaders, pDelimiter);
             m_Base.SkipEmptyLines = true;
             m_Headers = m_Base.GetFieldHeaders();
         }
@@ -72,17 +72,17 @@ namespace Valsabex.Common
         {
             // Find column indexes in csv
             Dictionary<int, string> headerToColumnMap = new Dictionary<int, string>();
-            List<string> caseSensitiveHeaders = new List<string>();
+            List<string> lowerCaseHeaders = new List<string>();
             foreach (string header in m_Headers)
             {
-                caseSensitiveHeaders.Add(header.ToLower());
+                lowerCaseHeaders.Add(header.ToLower());
             }
 
             foreach (var column in columnMapper)
             {
                 foreach (var possibleName in column.Value)
                 {
-                    int index = caseSensitiveHeaders.IndexOf(possibleName.ToLower());
+                    int index = lowerCaseHeaders.IndexOf(possibleName.ToLower());
                     if (index != -1)
                     {
                         headerToColumnMap.Add(index, column.Key);

@@ -31,24 +31,24 @@ namespace Valsabex.Common
             m_Headers = m_Base.GetFieldHeaders();
         }
 
-        public CsvExReader(string pFileName, Encoding pEncoding, bool pHasHeaders, char pDelimeter)
+        public CsvExReader(string pFileName, Encoding pEncoding, bool pHasHeaders, char pDelimiter)
         {
             m_Encoding = pEncoding;
             var streamReader = new StreamReader(pFileName, m_Encoding);
             m_Stream = streamReader;
-            m_Base = new CsvReader.CsvReader(streamReader, pHasHeaders, pDelimeter)
+            m_Base = new CsvReader.CsvReader(streamReader, pHasHeaders, pDelimiter)
             {
                 SkipEmptyLines = true,
             };
             m_Headers = m_Base.GetFieldHeaders();
         }
 
-        public CsvExReader(Stream fileStream, Encoding pEncoding, bool pHasHeaders, char pDelimeter)
+        public CsvExReader(Stream fileStream, Encoding pEncoding, bool pHasHeaders, char pDelimiter)
         {
             // Encoding is detected from a byte order mark when one is present. This reader is not
             // kept in m_Stream, so Close does not close the caller's stream.
             var sr = new StreamReader(fileStream, pEncoding, true);
-            m_Base = new CsvReader.CsvReader(sr, pHasHeaders, pDelimeter)
+            m_Base = new CsvReader.CsvReader(sr, pHasHeaders, pDelimiter)
             {
                 SkipEmptyLines = true
             };
@@ -193,8 +193,8 @@ namespace Valsabex.Common
                     // Only mapped fields count here, so a row whose mapped cells are all blank is
                     // dropped even when unmapped fields hold text. The reader's own SkipEmptyLines
                     // handles only fully empty lines.
-                    var hasActualValies = actualRowValues.Any(x => !string.IsNullOrWhiteSpace(x));
-                    if (!hasActualValies) continue;
+                    var hasActualValues = actualRowValues.Any(x => !string.IsNullOrWhiteSpace(x));
+                    if (!hasActualValues) continue;
                 }
                 
                     
