@@ -44,7 +44,7 @@ namespace Valsabex.Common
 
       private static string GetElement(string Source, int No)
       {
-         string str = "";
+         string element = "";
          if (No > 0 & No <= 9)
          {
             int Start = 0;
@@ -52,12 +52,12 @@ namespace Valsabex.Common
             for (int i = 1; i <= No; i++)
                Start = Strings.InStr(Start + 1, Source, ":");
 
-            str = Strings.Mid(Source, Start + 1, Strings.InStr(Start + 1, Source, ":", CompareMethod.Text) - (Start + 1));
-            if (Operators.CompareString(str, "", true) != 0)
-               str += " ";
+            element = Strings.Mid(Source, Start + 1, Strings.InStr(Start + 1, Source, ":", CompareMethod.Text) - (Start + 1));
+            if (Operators.CompareString(element, "", true) != 0)
+               element += " ";
          }
 
-         return str;
+         return element;
       }
 
       private static string GetEnd(string Source, int number)
