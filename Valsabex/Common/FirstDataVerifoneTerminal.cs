@@ -15,7 +15,7 @@ namespace Valsabex.Common
     public class FirstDataVerifoneTerminal : IDisposable
     {
         private const string Msg_ecr_hello = "2841011";
-        private const string Msg_ecr_diplay = "2821000";
+        private const string Msg_ecr_display = "2821000";
         private const string Msg_ecr_start = "2811011";
         private const string Msg_pinpad_wait = "2830110";
         private const string Msg_pos_finish = "2810000";
@@ -94,7 +94,7 @@ namespace Valsabex.Common
         {
             VerifoneTransaction transaction = new VerifoneTransaction();
 
-            long saleAmount = (long)Math.Floor((decimal)pSaleAmount * 100);
+            long saleAmount = (long)Math.Floor(pSaleAmount * 100);
             var messageSaleStart = transaction.CreateSaleStartMessage(saleAmount);
             SendMessage(messageSaleStart);
 
@@ -192,7 +192,7 @@ namespace Valsabex.Common
             #region Helpers
             public void AddParam()
             {
-                this.AddParam((string)null);
+                this.AddParam(null);
             }
 
             public void AddParam(string param)
@@ -365,7 +365,7 @@ namespace Valsabex.Common
 
             public VerifoneMessage CreateBlikAccept()
             {
-                _blikAccept = new VerifoneMessage(Msg_ecr_diplay);
+                _blikAccept = new VerifoneMessage(Msg_ecr_display);
                 _blikAccept.AddParam("01");       //ID ekranu: 0x0001=ekran BLIK  Duży ekran BLIK
                 _blikAccept.AddParam("001");      //status ekranu: 001 = zaakceptowany
                 _blikAccept.AddParam("0");        //ekrany opcjonalne: brak
