@@ -99,9 +99,6 @@ namespace Valsabex.Common
         {
             PrepareSmtpClient();
             m_Mail = new MailMessage();
-            m_Encoding = Encoding.Default;
-            // Set after the reset so the given encoding is the one applied to subject, body and
-            // template reading.
             m_Encoding = pEnc;
             Init(pFrom, pSubject, false);
         }
@@ -109,7 +106,6 @@ namespace Valsabex.Common
         {
             PrepareSmtpClient();
             m_Mail = new MailMessage();
-            m_Encoding = Encoding.Default;
             m_Encoding = pEnc;
             Init(m_From, pSubject, pIsBodyHtml);
         }
