@@ -47,7 +47,7 @@ namespace Valsabex.Common
         {
             // Order matters. Upper-casing first lets later patterns list only capitals. Units are
             // matched after digits are split from text, and number rescaling runs after units and
-            // forms are gone. UpperSingleDigit needs the trailing space that SplitAndTrimName
+            // forms are gone. PadSingleDigits needs the trailing space that SplitAndTrimName
             // adds, and Trim then removes it.
             pItemName = pItemName.ToUpper();
             pItemName = RemoveSpecificBegin(pItemName);
@@ -59,7 +59,7 @@ namespace Valsabex.Common
             pItemName = SearchAndPrepareNumbers(pItemName);
             // Only the rewritten string is used; the returned array is ignored.
             SplitAndTrimName(ref pItemName);
-            pItemName = UpperSingleDigit(pItemName);
+            pItemName = PadSingleDigits(pItemName);
 
             pItemName = pItemName.Trim();
             return pItemName.Substring(0, Math.Min(pItemName.Length, MaxNameNormLength));
@@ -163,11 +163,11 @@ namespace Valsabex.Common
         {
             // Removes only the space and X of a multiplier and keeps the numbers. Example: "20 X
             // 10" becomes "20  10". Loops until no multiplier is left.
-            Regex m = new Regex(@"( |\)|[0-9])?(?<multi> X{1})[ ]?[0-9]*(\.|,)?[0-9]+", RegexOptions.Singleline);
+            Regex regex = new Regex(@"( |\)|[0-9])?(?<multi> X{1})[ ]?[0-9]*(\.|,)?[0-9]+", RegexOptions.Singleline);
 
-            while (m.IsMatch(pItemName))
+            while (regex.IsMatch(pItemName))
             {
-                MatchCollection mc = m.Matches(pItemName);
+                MatchCollection mc = regex.Matches(pItemName);
                 pItemName = pItemName.Substring(0, mc[0].Groups["multi"].Index) + " " + pItemName.Substring(mc[0].Groups["multi"].Index + mc[0].Groups["multi"].Length);
             }
             return pItemName;
@@ -198,10 +198,10 @@ namespace Valsabex.Common
         {
             // Each pass rescans the whole string from the start. The loop ends only when no unit
             // follows a number or a slash.
-            Regex m = new Regex(@"(/|([0-9]*(\.|,)?[0-9]+( |\))?))(?<unit>(MG|G|KG|L|ML|CM|M|MCG|JM|J\.M(\.)?)(,|\.|/| |$|\+|-|\*|\)|\(|}|{|X( )?([0-9]+))((MG|G|KG|L|ML|CM|M|MCG|H)?(,|\.|$| |\+|-|\*|\)|\(|}|{))?)", RegexOptions.Singleline);
-            while (m.IsMatch(pItemName))
+            Regex regex = new Regex(@"(/|([0-9]*(\.|,)?[0-9]+( |\))?))(?<unit>(MG|G|KG|L|ML|CM|M|MCG|JM|J\.M(\.)?)(,|\.|/| |$|\+|-|\*|\)|\(|}|{|X( )?([0-9]+))((MG|G|KG|L|ML|CM|M|MCG|H)?(,|\.|$| |\+|-|\*|\)|\(|}|{))?)", RegexOptions.Singleline);
+            while (regex.IsMatch(pItemName))
             {
-                MatchCollection mc = m.Matches(pItemName);
+                MatchCollection mc = regex.Matches(pItemName);
 
                 // usuwamy wybraną jednostkę oraz dodajemy 1 spacje na jej miejsce - 
                 // tak by mieć pewność że nie występuje sytuacja braku spacji -> co mogło się zdarzyć przy takiej nazwie 1G 200ML
@@ -246,8 +246,8 @@ namespace Valsabex.Common
 
             foreach (string key in list.Keys)
             {
-                Regex m = new Regex(key, RegexOptions.Singleline);
-                pItemName = m.Replace(pItemName, list[key]);
+                Regex regex = new Regex(key, RegexOptions.Singleline);
+                pItemName = regex.Replace(pItemName, list[key]);
             }
 
             return pItemName;
@@ -259,19 +259,19 @@ namespace Valsabex.Common
         /// <remarks>
         ///    Wyszukuje liczby ułamkowe tj np 1.5 -> 1500 lub 2.5 -> 2500 itp.
         /// </remarks>
-        private static string SearchAndPrepareNumbers(string input)
+        private static string SearchAndPrepareNumbers(string pItemName)
         {
             // Empty or whitespace input is returned unchanged.
-            if (string.IsNullOrWhiteSpace(input))
+            if (string.IsNullOrWhiteSpace(pItemName))
             {
-                return input;
+                return pItemName;
             }
 
             // dopasowuje liczby zapisane jako 1.5 lub 1,5 lub 0.25
             Regex numberRegex = new Regex(@"(?<number>\d+[.,]\d+)", RegexOptions.Compiled);
 
             CultureInfo pl = new CultureInfo("pl-PL");
-            string result = numberRegex.Replace(input, m =>
+            string result = numberRegex.Replace(pItemName, m =>
             {
                 string raw = m.Groups["number"].Value;
                 // The dot becomes a comma so that the pl-PL culture parses both separators.
@@ -349,7 +349,7 @@ namespace Valsabex.Common
         /// Pads single digits to two places so "5" and "05" normalize the same way. Example:
         /// "TABLETKI 5 " gives "TABLETKI 05 ".
         /// </summary>
-        private static string UpperSingleDigit(string pItemName)
+        private static string PadSingleDigits(string pItemName)
         {
             pItemName = Regex.Replace(pItemName, "(?<= )1(?= )", "01");
             pItemName = Regex.Replace(pItemName, "(?<= )2(?= )", "02");
