@@ -113,27 +113,27 @@ namespace Valsabex.Common
         {
             var positions = GetTable(pOsozDs, cNamePosition);
             var towary = GetTable(pOsozDs, cNameItem);
-            var ds = JoinLeftTables(positions, towary, "id-towaru", "id-towaru", false);
+            var items = JoinLeftTables(positions, towary, "id-towaru", "id-towaru", false);
 
-            ColumnRenameSafe(ds, "Lp", typeof(string), "nr-poz-faktury");
-            ColumnRenameSafe(ds, "DocItemName", typeof(string), "nazwa");
-            ColumnRenameSafe(ds, "Quantity", typeof(string), "ilosc");
-            ColumnRenameSafe(ds, "Serial", typeof(string), "seria");
-            ColumnRenameSafe(ds, "Validity", typeof(string), "data-waznosci");
-            ColumnRenameSafe(ds, "PriceNet", typeof(string), "cena-netto-bu");
-            ColumnRenameSafe(ds, "PriceNetDiscount", typeof(string), "cena-netto");
-            ColumnRenameSafe(ds, "PriceGross", typeof(string), "cena-brutto-bu");
-            ColumnRenameSafe(ds, "PriceGrossDiscount", typeof(string), "cena-brutto");
-            ColumnRenameSafe(ds, "Discount", typeof(string), "upust");
-            ColumnRenameSafe(ds, "TotalPriceDiscountNet", typeof(string), "wartosc-netto");
-            ColumnRenameSafe(ds, "TotalPriceDiscountGross", typeof(string), "wartosc-brutto");
-            ColumnRenameSafe(ds, "Vat", typeof(string), "stawka-vat");
-            ColumnRenameSafe(ds, "NumberEan", typeof(string), "kod-kreskowy");
-            ColumnRenameSafe(ds, "NumberKsBloz", typeof(string), "id-towaru-ks");
+            ColumnRenameSafe(items, "Lp", typeof(string), "nr-poz-faktury");
+            ColumnRenameSafe(items, "DocItemName", typeof(string), "nazwa");
+            ColumnRenameSafe(items, "Quantity", typeof(string), "ilosc");
+            ColumnRenameSafe(items, "Serial", typeof(string), "seria");
+            ColumnRenameSafe(items, "Validity", typeof(string), "data-waznosci");
+            ColumnRenameSafe(items, "PriceNet", typeof(string), "cena-netto-bu");
+            ColumnRenameSafe(items, "PriceNetDiscount", typeof(string), "cena-netto");
+            ColumnRenameSafe(items, "PriceGross", typeof(string), "cena-brutto-bu");
+            ColumnRenameSafe(items, "PriceGrossDiscount", typeof(string), "cena-brutto");
+            ColumnRenameSafe(items, "Discount", typeof(string), "upust");
+            ColumnRenameSafe(items, "TotalPriceDiscountNet", typeof(string), "wartosc-netto");
+            ColumnRenameSafe(items, "TotalPriceDiscountGross", typeof(string), "wartosc-brutto");
+            ColumnRenameSafe(items, "Vat", typeof(string), "stawka-vat");
+            ColumnRenameSafe(items, "NumberEan", typeof(string), "kod-kreskowy");
+            ColumnRenameSafe(items, "NumberKsBloz", typeof(string), "id-towaru-ks");
 
-            ds.TableName = cPreparedFVItems;
+            items.TableName = cPreparedFVItems;
 
-            return ds;
+            return items;
         }
 
         public XmlValidator Validate()
@@ -167,7 +167,7 @@ namespace Valsabex.Common
                 }
             }
 
-            RemoveAdditionalInformatios(node);
+            RemoveAdditionalInformation(node);
 
             return node;
         }
@@ -176,7 +176,7 @@ namespace Valsabex.Common
         /// The "//" in these expressions searches the whole document, not only below mainNode. This
         /// is the same here, because mainNode is the root or sits directly under it.
         /// </summary>
-        private void RemoveAdditionalInformatios(XmlNode mainNode)
+        private void RemoveAdditionalInformation(XmlNode mainNode)
         {
             if (mainNode == null)
             {
@@ -219,18 +219,18 @@ namespace Valsabex.Common
         /// </summary>
         private DataTable GetTable(DataSet pOsozDs, string pTableName, bool pCopy = false)
         {
-            var tableInvoice = pOsozDs.Tables[pTableName];
-            if (tableInvoice == null)
+            var table = pOsozDs.Tables[pTableName];
+            if (table == null)
             {
                 throw new Exception($"Brak węzła '{pTableName}'");
             }
             if (!pCopy)
             {
-                return tableInvoice;
+                return table;
             }
             else
             {
-                return tableInvoice.Copy();
+                return table.Copy();
             }
         }
     }
