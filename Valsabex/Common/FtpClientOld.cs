@@ -241,9 +241,9 @@ namespace Valsabex.Common
         /// The file is stored under its bare name in the server's current directory. When the local
         /// file is missing, this is reported as a stop message and nothing connects.
         /// </summary>
-        public bool Upload(string fileName)
+        public bool Upload(string pFileName)
         {
-            var file = new FileInfo(fileName);
+            var file = new FileInfo(pFileName);
             if (!file.Exists)
             {
                 FileNotExists(file.Name);
@@ -256,7 +256,7 @@ namespace Valsabex.Common
                 using (IFTP ftp = FTPFactory.GetFTPClient(m_Host, m_User, m_Pass, m_Protocol))
                 {
                     ftp.Connect();
-                    ftp.Upload(fileName, file.Name);
+                    ftp.Upload(pFileName, file.Name);
                     result = true;
                 }               
             }

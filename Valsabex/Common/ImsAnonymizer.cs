@@ -121,11 +121,11 @@ namespace Valsabex.Common
                     string idt = gm.cStrNull(row["IDT"]);
                     string pwz = gm.cStrNull(row["PWZ"]);
                     string pesel = gm.cStrNull(row["PESEL"]);
-                    DateTime data = gm.cDateNull(row["DATASP"]);
+                    DateTime date = gm.cDateNull(row["DATASP"]);
                     m_CurrentRow++;
 
                     // One pipe-separated line per row: IDT, PWZ, PESEL and the date as yyyy-MM-dd.
-                    string csv = $"{idt}|{pwz}|{pesel}|{data:yyyy-MM-dd}";
+                    string csv = $"{idt}|{pwz}|{pesel}|{date:yyyy-MM-dd}";
 
                     if (LogData)
                     {

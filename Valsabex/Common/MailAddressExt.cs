@@ -120,10 +120,10 @@ namespace Valsabex.Common
         /// Accepts "Name &lt;address&gt;", "Name [address]" with a space before the bracket, or a
         /// bare address. Anything else gives null.
         /// </summary>
-        public static MailAddressExt Parse(string mailAddress, MailAddressExt.FieldType pFieldType)
+        public static MailAddressExt Parse(string pMailAddress, MailAddressExt.FieldType pFieldType)
         {
             Regex regex = new Regex("^(?<DisplayName>.*) [[<](?<mail>.*@.*\\..*)[]>]$|^(?<mail>.*@.*\\..*)$");
-            Match m = regex.Match(mailAddress.Trim());
+            Match m = regex.Match(pMailAddress.Trim());
 
             if (!m.Success)
             {

@@ -213,8 +213,8 @@ namespace Valsabex.Common
                 string salt = Xor(GetProcessorId(), OsInfo.ProductId);
                 string tmpText = Xor(cipherText, salt);
                 byte[] salting = BscConvert.GetBytesFromString(salt);
-                byte[] encoding = Unprotect(BscConvert.GetBytesFromString(tmpText), salting);
-                string resultText = BscConvert.GetStringFromBytes(encoding);
+                byte[] unprotectedBytes = Unprotect(BscConvert.GetBytesFromString(tmpText), salting);
+                string resultText = BscConvert.GetStringFromBytes(unprotectedBytes);
                 resultText = Xor(resultText, salt);
                 return resultText;
             }
@@ -228,8 +228,8 @@ namespace Valsabex.Common
             string salt = Xor(GetProcessorId(), OsInfo.ProductId);
             string tmpText = Xor(pHashPassword, salt);
             byte[] salting = BscConvert.GetBytesFromString(salt);
-            byte[] encoding = Protect(BscConvert.GetBytesFromString(tmpText), salting);
-            string encodedText = BscConvert.GetStringFromBytes(encoding);
+            byte[] protectedBytes = Protect(BscConvert.GetBytesFromString(tmpText), salting);
+            string encodedText = BscConvert.GetStringFromBytes(protectedBytes);
             encodedText = Xor(encodedText, salt);
             byte[] result = BscConvert.GetBytesFromString(encodedText);
             return Convert.ToBase64String(result);

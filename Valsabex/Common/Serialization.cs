@@ -13,16 +13,16 @@ namespace Valsabex.Common
         [Obsolete("This method is obsolete; use DeserializeUtf8 instead")]
         public static T Deserialize<T>(byte[] input)
         {
-            T local;
+            T result;
             using (MemoryStream stream = new MemoryStream(input))
             {
                 using (BsonReader reader = new BsonReader(stream))
                 {
                     JsonSerializer serializer = new JsonSerializer();
-                    local = serializer.Deserialize<T>(reader);
+                    result = serializer.Deserialize<T>(reader);
                 }
             }
-            return local;
+            return result;
         }
 
         [Obsolete("This method is obsolete; use SerializeToByteArrayUtf8 instead")]

@@ -37,18 +37,18 @@ namespace Valsabex.Common
         {
             int count = 0;
             string[] pairs = pFormattedString.Split(PairItemSep);
-            foreach (string p in pairs)
+            foreach (string pair in pairs)
             {
-                string[] kv = p.Split(KeyValueSep);
+                string[] kv = pair.Split(KeyValueSep);
                 if (kv.Length >= 2)
                 {
-                    string val = p.Substring(kv[0].Length + 1);
+                    string val = pair.Substring(kv[0].Length + 1);
                     this.Add(kv[0], val);
                     count++;
                 }
                 else if (pAllowEmpty)
                 {
-                    this.Add(p, "");
+                    this.Add(pair, "");
                     count++;
                 }
             }
