@@ -50,9 +50,9 @@ namespace Valsabex.Common.Extensions
         {
             // Unlike the other overloads, the destination is not checked: a missing or read-only
             // column in the destination row throws.
-            foreach (string n in columnNames)
+            foreach (string columnName in columnNames)
             {
-                if (source.Table.Columns.Contains(n)) row[n] = source[n];
+                if (source.Table.Columns.Contains(columnName)) row[columnName] = source[columnName];
             }
         }
 
@@ -77,15 +77,15 @@ namespace Valsabex.Common.Extensions
             {
                 // Deleted rows have no Current version, so their Original value is read; reading
                 // Current on them would throw.
-                T dest = gm.cCastNull<T>(dr[columnName, dr.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current], null);
+                T value = gm.cCastNull<T>(dr[columnName, dr.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current], null);
                 // Strings are trimmed before comparison, so "abc" and "abc " count as one value.
                 if (typeof(T).GetTypeName() == "String")
-                    dest = (T)(object)dest?.ToString().Trim();
+                    value = (T)(object)value?.ToString().Trim();
 
                 // List.Contains keeps first-seen order but makes the pass quadratic in the number
                 // of rows.
-                if (!distinctSet.Contains(dest))
-                    distinctSet.Add(dest);
+                if (!distinctSet.Contains(value))
+                    distinctSet.Add(value);
             }
             return distinctSet;
         }
@@ -208,17 +208,17 @@ namespace Valsabex.Common.Extensions
         /// <summary>
         /// Zmiana wartości pola jeżeli się różnią
         /// </summary>
-        /// <param name="DefaultIfIncorrectValue">jeśli value nie pasuje do typu kolumny - czy przypisać wartość domyślną? Jeśli dla Nullable - zostanie wstawione null</param>
-        public static void SetValueIfNew(this DataRow row, object value, DataColumn column, bool DefaultIfIncorrectValue = true)
+        /// <param name="defaultIfIncorrectValue">jeśli value nie pasuje do typu kolumny - czy przypisać wartość domyślną? Jeśli dla Nullable - zostanie wstawione null</param>
+        public static void SetValueIfNew(this DataRow row, object value, DataColumn column, bool defaultIfIncorrectValue = true)
         {
             if (Data.IsDBEqual(row[column.ColumnName, DataRowVersion.Current], value) == false)
             {
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(column.DataType);
                 // A value that the column type's converter rejects is not assigned as is; what
-                // happens next depends on DefaultIfIncorrectValue.
+                // happens next depends on defaultIfIncorrectValue.
                 if (tc != null && tc.IsValid(value))
                     row[column.ColumnName] = value;
-                else if (DefaultIfIncorrectValue)
+                else if (defaultIfIncorrectValue)
                 {
                     // Value-type columns get the type's default, for example 0 for int or false
                     // for bool; reference-type columns get null.

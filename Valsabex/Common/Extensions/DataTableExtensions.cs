@@ -95,10 +95,10 @@ namespace Valsabex.Common.Extensions
                         {
                             // The cast is unboxing, so T must match the column type exactly; a
                             // DBNull value throws for a value-type T.
-                            var ValueObj = (T)Row[columnName];
-                            if (!distinctSet.Contains(ValueObj)) distinctSet.Add(ValueObj);
+                            var value = (T)Row[columnName];
+                            if (!distinctSet.Contains(value)) distinctSet.Add(value);
                             else
-                                if (!redundantSet.Contains(ValueObj)) redundantSet.Add(ValueObj);
+                                if (!redundantSet.Contains(value)) redundantSet.Add(value);
                         }
                     }
             return redundantSet;
@@ -311,7 +311,7 @@ namespace Valsabex.Common.Extensions
             if (sourceTable == null || sourceTable.Columns == null || !sourceTable.Columns.Contains(columnName))
                 return string.Empty;
 
-            List<string> comaSeparatedList = new List<string>();
+            List<string> commaSeparatedList = new List<string>();
             foreach (DataRow dr in sourceTable.Rows)
             {
                 if (removeEmptyFields)
@@ -320,18 +320,18 @@ namespace Valsabex.Common.Extensions
                     {
                         // Each value is wrapped in single quotes with inner quotes doubled, so
                         // "O'Neil" becomes 'O''Neil'.
-                        comaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
+                        commaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
                     }
                 }
                 else
                 {
                     // Without removeEmptyFields, a null or empty cell adds an empty quoted item
                     // ''.
-                    comaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
+                    commaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
                 }
             }
 
-            return string.Join(",", comaSeparatedList);
+            return string.Join(",", commaSeparatedList);
         }
 
         /// <summary>
@@ -388,10 +388,10 @@ namespace Valsabex.Common.Extensions
         /// <summary>
         /// Utworzenie domyślnej struktury tabeli wg nagłówka csv
         /// </summary>
-        private static DataTable CreateTable(string header, char seperator = ',')
+        private static DataTable CreateTable(string header, char separator = ',')
         {
             DataTable dataTable = null;
-            string[] headers = SplitString(header, seperator);
+            string[] headers = SplitString(header, separator);
             dataTable = new DataTable("BlobTable");
             var dataColumns = new List<DataColumn>();
             foreach (string column in headers)
@@ -479,7 +479,7 @@ namespace Valsabex.Common.Extensions
         /// <param name="dictionary">Słownik (z kluczami)</param>
         /// <param name="keyColumnName">Nazwa kolumny do dopasowana z Id (Key) słownika</param>
         /// <param name="descriptionColumnName">Nazwa kolumny dodawanej z nazwami znalezionymi w słowniku (Description)</param>
-        public static void AddColumnWithDictionaryDescription(this DataTable dt, Dictionary dictionary, string keyColumnName, string descriptionColumnName, bool withKeyAsPrefix = true, string unknownKeySufix = "nieznane")
+        public static void AddColumnWithDictionaryDescription(this DataTable dt, Dictionary dictionary, string keyColumnName, string descriptionColumnName, bool withKeyAsPrefix = true, string unknownKeySuffix = "nieznane")
         {
             string unknownKeyText = "";
 
@@ -487,11 +487,11 @@ namespace Valsabex.Common.Extensions
 
             // The suffix is wrapped in parentheses unless it already starts or ends with one; for
             // example "nieznane" becomes "(nieznane)".
-            if (!string.IsNullOrWhiteSpace(unknownKeySufix))
-                if (!unknownKeySufix.StartsWith("(") && !unknownKeySufix.EndsWith(")"))
-                    unknownKeyText = "(" + unknownKeySufix.Trim() + ")";
+            if (!string.IsNullOrWhiteSpace(unknownKeySuffix))
+                if (!unknownKeySuffix.StartsWith("(") && !unknownKeySuffix.EndsWith(")"))
+                    unknownKeyText = "(" + unknownKeySuffix.Trim() + ")";
                 else
-                    unknownKeyText = unknownKeySufix.Trim() ?? "";
+                    unknownKeyText = unknownKeySuffix.Trim() ?? "";
 
             if (!dt.Columns.Contains(keyColumnName))
                 throw new ArgumentException("Brak kolumny " + keyColumnName + ". Nie można określić wartości klucza słownika.", nameof(keyColumnName));

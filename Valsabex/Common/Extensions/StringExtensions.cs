@@ -8,10 +8,10 @@ namespace Valsabex.Common.Extensions
         /// <summary>
         /// Rozbija stringa oddzielonego przecinkami na granuły
         /// </summary>
-        public static string[] ToParams(this string pStr, char pSpliter = ',')
+        public static string[] ToParams(this string pStr, char pSplitter = ',')
         {
             // Parts that are empty or whitespace are dropped, so "a,,b " gives ["a","b"].
-            return  pStr.Split(pSpliter)
+            return  pStr.Split(pSplitter)
                 .Where(x => !string.IsNullOrWhiteSpace(x))
                 .Select(x => x.Trim())
                 .ToList()
