@@ -60,21 +60,21 @@ namespace Valsabex.Common.Extensions
 
             if (table != null)
                 if (table.Rows != null)
-                    foreach (DataRow Row in table.Rows)
+                    foreach (DataRow row in table.Rows)
                     {
                         // Deleted rows are skipped because reading their current value throws.
-                        if (Row.RowState != DataRowState.Deleted)
-                            if (Row[columnName] == System.DBNull.Value || string.IsNullOrWhiteSpace(Row[columnName].ToString()))
+                        if (row.RowState != DataRowState.Deleted)
+                            if (row[columnName] == System.DBNull.Value || string.IsNullOrWhiteSpace(row[columnName].ToString()))
                             {
-                                rowsToRemove.Add(Row);
+                                rowsToRemove.Add(row);
                             }
                     }
             result = rowsToRemove.Count > 0;
 
             // Rows are removed after the loop, since removing while enumerating Rows would break
             // the enumeration.
-            foreach (var Row in rowsToRemove)
-                table.Rows.Remove(Row);
+            foreach (var row in rowsToRemove)
+                table.Rows.Remove(row);
 
             return result;
         }
@@ -89,13 +89,13 @@ namespace Valsabex.Common.Extensions
 
             if (table != null)
                 if (table.Rows != null)
-                    foreach (DataRow Row in table.Rows)
+                    foreach (DataRow row in table.Rows)
                     {
-                        if (Row.RowState != DataRowState.Deleted)
+                        if (row.RowState != DataRowState.Deleted)
                         {
                             // The cast is unboxing, so T must match the column type exactly; a
                             // DBNull value throws for a value-type T.
-                            var value = (T)Row[columnName];
+                            var value = (T)row[columnName];
                             if (!distinctSet.Contains(value)) distinctSet.Add(value);
                             else
                                 if (!redundantSet.Contains(value)) redundantSet.Add(value);
@@ -215,7 +215,7 @@ namespace Valsabex.Common.Extensions
         public static void FixIxlarelDataTimeColumns(this DataTable sourceTable, Action<string> logMessage)
         {
             string dateColumn = string.Empty;
-            string data = @"#1899/12/30#";
+            string dateLiteral = @"#1899/12/30#";
 
             foreach (DataColumn column in sourceTable.Columns)
             {
@@ -225,12 +225,12 @@ namespace Valsabex.Common.Extensions
 
                     // Each DateTime column is filtered with a date literal in the Select
                     // expression syntax; matching cells are cleared to DBNull.
-                    foreach (DataRow dr in sourceTable.Select(dateColumn + " = " + data))
+                    foreach (DataRow dr in sourceTable.Select(dateColumn + " = " + dateLiteral))
                     {
                         dr[dateColumn] = DBNull.Value;
 
                         if (logMessage != null)
-                            logMessage(sourceTable.TableName + " " + dateColumn + " = " + data + " StoreUid: {0}");
+                            logMessage(sourceTable.TableName + " " + dateColumn + " = " + dateLiteral + " StoreUid: {0}");
                     }
                 }
             }
@@ -243,7 +243,7 @@ namespace Valsabex.Common.Extensions
         public static void NormalizeDataTimeColumns(this DataTable sourceTable, Action<string> logMessage)
         {
             string dateColumn = string.Empty;
-            string data = @"#1753/01/01#";
+            string dateLiteral = @"#1753/01/01#";
 
             foreach (DataColumn column in sourceTable.Columns)
             {
@@ -253,12 +253,12 @@ namespace Valsabex.Common.Extensions
 
                     // Earlier dates are raised to 1753-01-01, the lowest value a SQL Server
                     // datetime column accepts.
-                    foreach (DataRow dr in sourceTable.Select(dateColumn + " < " + data))
+                    foreach (DataRow dr in sourceTable.Select(dateColumn + " < " + dateLiteral))
                     {
                         dr[dateColumn] = new DateTime(1753, 1, 1);
 
                         if (logMessage != null)
-                            logMessage(sourceTable.TableName + " " + dateColumn + " < " + data + " StoreUid: {0}");
+                            logMessage(sourceTable.TableName + " " + dateColumn + " < " + dateLiteral + " StoreUid: {0}");
                     }
                 }
             }
@@ -390,9 +390,8 @@ namespace Valsabex.Common.Extensions
         /// </summary>
         private static DataTable CreateTable(string header, char separator = ',')
         {
-            DataTable dataTable = null;
             string[] headers = SplitString(header, separator);
-            dataTable = new DataTable("BlobTable");
+            DataTable dataTable = new DataTable("BlobTable");
             var dataColumns = new List<DataColumn>();
             foreach (string column in headers)
             {
