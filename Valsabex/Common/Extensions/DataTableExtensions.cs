@@ -60,21 +60,21 @@ namespace Valsabex.Common.Extensions
 
             if (table != null)
                 if (table.Rows != null)
-                    foreach (DataRow Row in table.Rows)
+                    foreach (DataRow row in table.Rows)
                     {
                         // Deleted rows are skipped because reading their current value throws.
-                        if (Row.RowState != DataRowState.Deleted)
-                            if (Row[columnName] == System.DBNull.Value || string.IsNullOrWhiteSpace(Row[columnName].ToString()))
+                        if (row.RowState != DataRowState.Deleted)
+                            if (row[columnName] == System.DBNull.Value || string.IsNullOrWhiteSpace(row[columnName].ToString()))
                             {
-                                rowsToRemove.Add(Row);
+                                rowsToRemove.Add(row);
                             }
                     }
             result = rowsToRemove.Count > 0;
 
             // Rows are removed after the loop, since removing while enumerating Rows would break
             // the enumeration.
-            foreach (var Row in rowsToRemove)
-                table.Rows.Remove(Row);
+            foreach (var row in rowsToRemove)
+                table.Rows.Remove(row);
 
             return result;
         }
@@ -89,16 +89,16 @@ namespace Valsabex.Common.Extensions
 
             if (table != null)
                 if (table.Rows != null)
-                    foreach (DataRow Row in table.Rows)
+                    foreach (DataRow row in table.Rows)
                     {
-                        if (Row.RowState != DataRowState.Deleted)
+                        if (row.RowState != DataRowState.Deleted)
                         {
                             // The cast is unboxing, so T must match the column type exactly; a
                             // DBNull value throws for a value-type T.
-                            var ValueObj = (T)Row[columnName];
-                            if (!distinctSet.Contains(ValueObj)) distinctSet.Add(ValueObj);
+                            var value = (T)row[columnName];
+                            if (!distinctSet.Contains(value)) distinctSet.Add(value);
                             else
-                                if (!redundantSet.Contains(ValueObj)) redundantSet.Add(ValueObj);
+                                if (!redundantSet.Contains(value)) redundantSet.Add(value);
                         }
                     }
             return redundantSet;
@@ -215,7 +215,7 @@ namespace Valsabex.Common.Extensions
         public static void FixIxlarelDataTimeColumns(this DataTable sourceTable, Action<string> logMessage)
         {
             string dateColumn = string.Empty;
-            string data = @"#1899/12/30#";
+            string dateLiteral = @"#1899/12/30#";
 
             foreach (DataColumn column in sourceTable.Columns)
             {
@@ -225,12 +225,12 @@ namespace Valsabex.Common.Extensions
 
                     // Each DateTime column is filtered with a date literal in the Select
                     // expression syntax; matching cells are cleared to DBNull.
-                    foreach (DataRow dr in sourceTable.Select(dateColumn + " = " + data))
+                    foreach (DataRow dr in sourceTable.Select(dateColumn + " = " + dateLiteral))
                     {
                         dr[dateColumn] = DBNull.Value;
 
                         if (logMessage != null)
-                            logMessage(sourceTable.TableName + " " + dateColumn + " = " + data + " StoreUid: {0}");
+                            logMessage(sourceTable.TableName + " " + dateColumn + " = " + dateLiteral + " StoreUid: {0}");
                     }
                 }
             }
@@ -243,7 +243,7 @@ namespace Valsabex.Common.Extensions
         public static void NormalizeDataTimeColumns(this DataTable sourceTable, Action<string> logMessage)
         {
             string dateColumn = string.Empty;
-            string data = @"#1753/01/01#";
+            string dateLiteral = @"#1753/01/01#";
 
             foreach (DataColumn column in sourceTable.Columns)
             {
@@ -253,12 +253,12 @@ namespace Valsabex.Common.Extensions
 
                     // Earlier dates are raised to 1753-01-01, the lowest value a SQL Server
                     // datetime column accepts.
-                    foreach (DataRow dr in sourceTable.Select(dateColumn + " < " + data))
+                    foreach (DataRow dr in sourceTable.Select(dateColumn + " < " + dateLiteral))
                     {
                         dr[dateColumn] = new DateTime(1753, 1, 1);
 
                         if (logMessage != null)
-                            logMessage(sourceTable.TableName + " " + dateColumn + " < " + data + " StoreUid: {0}");
+                            logMessage(sourceTable.TableName + " " + dateColumn + " < " + dateLiteral + " StoreUid: {0}");
                     }
                 }
             }
@@ -311,7 +311,7 @@ namespace Valsabex.Common.Extensions
             if (sourceTable == null || sourceTable.Columns == null || !sourceTable.Columns.Contains(columnName))
                 return string.Empty;
 
-            List<string> comaSeparatedList = new List<string>();
+            List<string> commaSeparatedList = new List<string>();
             foreach (DataRow dr in sourceTable.Rows)
             {
                 if (removeEmptyFields)
@@ -320,18 +320,18 @@ namespace Valsabex.Common.Extensions
                     {
                         // Each value is wrapped in single quotes with inner quotes doubled, so
                         // "O'Neil" becomes 'O''Neil'.
-                        comaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
+                        commaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
                     }
                 }
                 else
                 {
                     // Without removeEmptyFields, a null or empty cell adds an empty quoted item
                     // ''.
-                    comaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
+                    commaSeparatedList.Add("'" + dr[columnName].cStrNull().GetEscapedSqlServerSpecialCharacters() + "'");
                 }
             }
 
-            return string.Join(",", comaSeparatedList);
+            return string.Join(",", commaSeparatedList);
         }
 
         /// <summary>
@@ -388,11 +388,10 @@ namespace Valsabex.Common.Extensions
         /// <summary>
         /// Utworzenie domyślnej struktury tabeli wg nagłówka csv
         /// </summary>
-        private static DataTable CreateTable(string header, char seperator = ',')
+        private static DataTable CreateTable(string header, char separator = ',')
         {
-            DataTable dataTable = null;
-            string[] headers = SplitString(header, seperator);
-            dataTable = new DataTable("BlobTable");
+            string[] headers = SplitString(header, separator);
+            DataTable dataTable = new DataTable("BlobTable");
             var dataColumns = new List<DataColumn>();
             foreach (string column in headers)
             {
@@ -479,7 +478,7 @@ namespace Valsabex.Common.Extensions
         /// <param name="dictionary">Słownik (z kluczami)</param>
         /// <param name="keyColumnName">Nazwa kolumny do dopasowana z Id (Key) słownika</param>
         /// <param name="descriptionColumnName">Nazwa kolumny dodawanej z nazwami znalezionymi w słowniku (Description)</param>
-        public static void AddColumnWithDictionaryDescription(this DataTable dt, Dictionary dictionary, string keyColumnName, string descriptionColumnName, bool withKeyAsPrefix = true, string unknownKeySufix = "nieznane")
+        public static void AddColumnWithDictionaryDescription(this DataTable dt, Dictionary dictionary, string keyColumnName, string descriptionColumnName, bool withKeyAsPrefix = true, string unknownKeySuffix = "nieznane")
         {
             string unknownKeyText = "";
 
@@ -487,11 +486,11 @@ namespace Valsabex.Common.Extensions
 
             // The suffix is wrapped in parentheses unless it already starts or ends with one; for
             // example "nieznane" becomes "(nieznane)".
-            if (!string.IsNullOrWhiteSpace(unknownKeySufix))
-                if (!unknownKeySufix.StartsWith("(") && !unknownKeySufix.EndsWith(")"))
-                    unknownKeyText = "(" + unknownKeySufix.Trim() + ")";
+            if (!string.IsNullOrWhiteSpace(unknownKeySuffix))
+                if (!unknownKeySuffix.StartsWith("(") && !unknownKeySuffix.EndsWith(")"))
+                    unknownKeyText = "(" + unknownKeySuffix.Trim() + ")";
                 else
-                    unknownKeyText = unknownKeySufix.Trim() ?? "";
+                    unknownKeyText = unknownKeySuffix.Trim() ?? "";
 
             if (!dt.Columns.Contains(keyColumnName))
                 throw new ArgumentException("Brak kolumny " + keyColumnName + ". Nie można określić wartości klucza słownika.", nameof(keyColumnName));
