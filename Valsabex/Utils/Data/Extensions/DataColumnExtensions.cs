@@ -12,7 +12,7 @@ namespace Valsabex.Utils.Data.Extensions
 		/// <summary>
 		/// Checked against the lower-cased column name.
 		/// </summary>
-		private static string[] _sytemFieldsNames = { "createdbyname", "modifiedbyname", "owneridname" };
+		private static string[] _systemFieldsNames = { "createdbyname", "modifiedbyname", "owneridname" };
 
 		public static DataColumn Clone(this DataColumn orgColumn)
 		{
@@ -44,7 +44,7 @@ namespace Valsabex.Utils.Data.Extensions
 		/// </summary>
 		public static bool IsVirtual(this DataColumn column)
 		{
-			return column.ColumnName.ToLower().StartsWith("v_") || _sytemFieldsNames.Contains(column.ColumnName.ToLower());
+			return column.ColumnName.ToLower().StartsWith("v_") || _systemFieldsNames.Contains(column.ColumnName.ToLower());
 		}
 	}
 
@@ -106,10 +106,9 @@ namespace Valsabex.Utils.Data.Extensions
 
 		public static void Clear(this ITableObject table)
 		{
-			var count = table.Table.Rows.Count;
 			// Goes backwards so that removing Added rows does not shift the indexes still to be
 			// visited.
-			for (var i = count - 1; i >= 0; i--) {
+			for (var i = table.Table.Rows.Count - 1; i >= 0; i--) {
 				table.Table.Rows[i].Delete();
 			}
 		}
