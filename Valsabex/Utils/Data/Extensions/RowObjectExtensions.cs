@@ -46,16 +46,16 @@ namespace Valsabex.Utils.Data.Extensions
         /// </summary>
         public static void SetSystemFields(this IRowObject rowObject, Guid ownerId, int userId)
         {
-            DateTime ModifiedOn = DateTime.Now;
+            DateTime modifiedOn = DateTime.Now;
             SetValueIfColumnExists(rowObject, "OwnerId", ownerId);
             SetValueIfColumnExists(rowObject, "ModifiedBy", userId);
-            SetValueIfColumnExists(rowObject, "ModifiedOn", ModifiedOn);
+            SetValueIfColumnExists(rowObject, "ModifiedOn", modifiedOn);
             // Created fields are written only while they still hold DBNull, so stamping a row
             // again keeps its creation values.
             if (rowObject.ColumnExists("CreatedBy") && rowObject.Row["CreatedBy"] == DBNull.Value)
                 rowObject.Row["CreatedBy"] = userId;
             if (rowObject.ColumnExists("CreatedOn") && rowObject.Row["CreatedOn"] == DBNull.Value)
-                rowObject.Row["CreatedOn"] = ModifiedOn;
+                rowObject.Row["CreatedOn"] = modifiedOn;
         }
 
         public static void SetValueIfColumnExists(this IRowObject row, string columnName, object value)
