@@ -666,17 +666,17 @@ namespace Valsabex.Utils.Data.Extensions
         }
 
       if (fields != null)
-        foreach (FieldInfo prop in fields)
+        foreach (FieldInfo field in fields)
         {
           // Always true here, as GetFields returned only public fields.
-          if (prop.IsPublic)
+          if (field.IsPublic)
           {
             // The same rule as for properties, on the field type.
-            if (prop.FieldType.IsPrimitive || prop.FieldType.IsValueType || prop.FieldType == typeof(string))
-              if (Nullable.GetUnderlyingType(prop.FieldType) != null)
-                dt.Columns.Add(prop.Name, Nullable.GetUnderlyingType(prop.FieldType)).AllowDBNull = true;
+            if (field.FieldType.IsPrimitive || field.FieldType.IsValueType || field.FieldType == typeof(string))
+              if (Nullable.GetUnderlyingType(field.FieldType) != null)
+                dt.Columns.Add(field.Name, Nullable.GetUnderlyingType(field.FieldType)).AllowDBNull = true;
               else
-                dt.Columns.Add(prop.Name, prop.FieldType);
+                dt.Columns.Add(field.Name, field.FieldType);
           }
         }
 
