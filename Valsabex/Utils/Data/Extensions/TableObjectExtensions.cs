@@ -36,8 +36,7 @@ namespace Valsabex.Utils.Data.Extensions
         /// </summary>
         public static void ColumnRemove(this Interfaces.ITableObject table, string columnName)
         {
-            DataColumn column = table.Table.Columns[columnName];
-            table.Table.Columns.Remove(column);
+            table.Table.Columns.Remove(table.Table.Columns[columnName]);
         }
 
         public static void ColumnsRemoveVirtual(this Interfaces.ITableObject table)
