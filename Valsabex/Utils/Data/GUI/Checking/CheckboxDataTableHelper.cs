@@ -23,8 +23,8 @@ namespace Valsabex.Utils.Data.GUI.Checking
 				// Pre-checking works only with a single-column primary key. Otherwise every row
 				// stays unchecked.
 				if (table.PrimaryKey.Length == 1) {
-					foreach (DataRow r in selectedValues.Table.Rows) {
-						var row = table.Rows.Find(r[selectedValues.ColumnName]);
+					foreach (DataRow selectedRow in selectedValues.Table.Rows) {
+						var row = table.Rows.Find(selectedRow[selectedValues.ColumnName]);
 						if (row != null) {
 							row[col] = true;
 						}
