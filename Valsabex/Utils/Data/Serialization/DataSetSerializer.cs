@@ -96,17 +96,17 @@ namespace Valsabex.Utils.Data.Serialization
 						var rowsOriginal = rowPackage.Where(x => x.RowState == DataRowState.Unchanged || x.RowState == DataRowState.Deleted || x.RowState == DataRowState.Modified).ToList(rowPackage.Count);
 						WriteRowsVersion(binaryWriter, rowsOriginal, columns, DataRowVersion.Original, formatVersionMajor);
 
-						var rowCurrent = rowPackage.Where(x => x.RowState == DataRowState.Added || x.RowState == DataRowState.Modified).ToList(rowPackage.Count);
-						WriteRowsVersion(binaryWriter, rowCurrent, columns, DataRowVersion.Current, formatVersionMajor);
+						var rowsCurrent = rowPackage.Where(x => x.RowState == DataRowState.Added || x.RowState == DataRowState.Modified).ToList(rowPackage.Count);
+						WriteRowsVersion(binaryWriter, rowsCurrent, columns, DataRowVersion.Current, formatVersionMajor);
 
 						// Proposed rows are identified by their index within this package, not
 						// within the whole table. Those indexes are written before the values.
 						var rowsProposedIndexes = rowPackage.Select((x, index) => (Row: x, index: index)).Where(x => x.Row.HasVersion(DataRowVersion.Proposed)).ToList();
 						binaryWriter.Write7BitEncodedInt(rowsProposedIndexes.Count);
 
-						foreach (var rowIndex in rowsProposedIndexes)
+						foreach (var rowProposed in rowsProposedIndexes)
 						{
-							binaryWriter.Write7BitEncodedInt(rowIndex.index);
+							binaryWriter.Write7BitEncodedInt(rowProposed.index);
 						}
 
 						WriteRowsVersion(binaryWriter, rowsProposedIndexes.Select(x => x.Row).ToList(rowsProposedIndexes.Count), columns, DataRowVersion.Proposed, formatVersionMajor);
@@ -579,9 +579,9 @@ namespace Valsabex.Utils.Data.Serialization
 			var rowsWithErrors = rows.Select((x, i) => (Row: x, index: i)).Where(x => x.Row.HasErrors).ToList();
 			binaryWriter.Write7BitEncodedInt(rowsWithErrors.Count);
 
-			foreach (var rowIndex in rowsWithErrors)
+			foreach (var rowWithError in rowsWithErrors)
 			{
-				binaryWriter.Write7BitEncodedInt(rowIndex.index);
+				binaryWriter.Write7BitEncodedInt(rowWithError.index);
 			}
 
 			foreach (var rowWithError in rowsWithErrors)

@@ -134,26 +134,26 @@ namespace Valsabex.Utils.Data.Serialization.Internals
 		/// </summary>
 		private void CopyExtendedProperties(PropertyCollection source, List<DataSetSerializationMetadata.ExtendedProperty> destination)
 		{
-			foreach (DictionaryEntry se in source) {
-				var key = se.Key as string;
+			foreach (DictionaryEntry entry in source) {
+				var key = entry.Key as string;
 				if (key == null) {
 					throw new SerializationException("Tylko klucze ExtendedProperty będące stringiem są obsługiwane.");
 				}
 
-				var de = new DataSetSerializationMetadata.ExtendedProperty {
+				var property = new DataSetSerializationMetadata.ExtendedProperty {
 					Name = key,
-					Value = se.Value,
+					Value = entry.Value,
 				};
 
-				if (se.Value != null) {
-					var valueType = se.Value.GetType();
+				if (entry.Value != null) {
+					var valueType = entry.Value.GetType();
 					if (!CanBeSafelyDeserialized(valueType)) {
 						throw new SerializationException("Nieobsługiwany typ wartości ExtendedProperty: [" + valueType.FullName + "]");
 					}
-					de.ValueAssemblyQualifiedTypeName = valueType.AssemblyQualifiedName;
+					property.ValueAssemblyQualifiedTypeName = valueType.AssemblyQualifiedName;
 				}
 
-				destination.Add(de);
+				destination.Add(property);
 			}
 		}
 
